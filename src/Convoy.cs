@@ -645,7 +645,7 @@ public class Convoy : MonoBehaviour
 				}
 			}
 		}
-		if(GameSettings.Difficulty >= GameSettings.e_Difficulty.VeryHard )
+		if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Sim )
 		{
 			randMin = 2100;
 			randMax = 2500;
@@ -683,7 +683,7 @@ public class Convoy : MonoBehaviour
 		{
 			maxOffset = 120;
 		}
-		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.VeryHard )
+		else if(GameSettings.Difficulty >= GameSettings.e_Difficulty.Sim )
 		{
 			maxOffset = 180;
 		}

@@ -71,7 +71,7 @@ public class GUIPurchasing : MonoBehaviour {
   private IEnumerator iRestore() {
     Purchasing.RestorePurchases();
     // Polls each frame until the store returns a result; the menu stays usable meanwhile.
-    while (Purchasing.RestoreResult == Purchasing.e_result.pending) { // blocking
+    while (Purchasing.RestoreResult == Purchasing.e_result.none) { // blocking
       yield return 0;
     }
     if (Purchasing.RestoreResult == Purchasing.e_result.success) {
@@ -95,7 +95,7 @@ public class GUIPurchasing : MonoBehaviour {
 
   private IEnumerator iBuyItem(PurchaseButton button) {
     Purchasing.PurchaseSKU(button.m_SKU);
-    while(Purchasing.PurchaseResult == Purchasing.e_result.pending) { // blocking
+    while(Purchasing.PurchaseResult == Purchasing.e_result.none) { // blocking
       yield return 0;
     }
     // Only a successful purchase updates the button; failure or cancel leaves it unchanged.
