@@ -604,7 +604,7 @@ public class GUIPatrol : MonoBehaviour {
     get { return Instance.m_mapBounds; }
   }
 
-  private void PositionMapCamera() {
+  public void PositionMapCamera() {
     Vector3 pos = m_subIcon.transform.position;
     pos.z = -10f;
 
