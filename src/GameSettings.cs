@@ -868,7 +868,7 @@ public class GameSettings : MonoBehaviour {
 			,"Username"
 			,GetGameTypeUnlockSaveString(e_GameType.Patrol)
 			,GetGameTypeUnlockSaveString(e_GameType.RandomMission)
-			,"UnlockProgressChallenge"
+			,"UnlockProgressChallenge/"
 			,"ComputerTargeting"
 			,"DudTorpedoes"
 			,"VisibleSearchState"
