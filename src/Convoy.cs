@@ -149,6 +149,7 @@ public class Convoy : MonoBehaviour
 		// set convoy speed
 		SetSpeed();
 		
+		GetWaypointsFromScene();
 		SetNextZigZagTime();
 	}
 	
