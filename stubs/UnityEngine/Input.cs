@@ -1,7 +1,7 @@
 // Stand-in for the engine's Input: states the host sets (Host.SetAxis/SetButton/SetKey/SetMouseButton...);
 // the Down/Up queries are true during the one frame after the state changed. An axis away from 0 also
 // holds the button of the same name, as an axis's keys do. GetAxis moves toward the value the host set at
-// 3 units a second (the engine's keyboard axes), so it still reads the old sign in the frame a key is let go;
+// 3 units a second, snapping to 0 when reversed (the engine's keyboard axes), so it still reads the old sign in the frame a key is let go;
 // GetAxisRaw gives the set value at once.
 using System.Collections.Generic;
 
@@ -39,7 +39,7 @@ namespace UnityEngine
 			s_up.ExceptWith(now);
 			s_last = now;
 			foreach (string k in s_axes.Keys)
-				s_smoothed[k] = Mathf.MoveTowards(GetAxis(k), s_axes[k], 3f * Host.FrameTime);
+				s_smoothed[k] = Mathf.MoveTowards(GetAxis(k) * s_axes[k] < 0f ? 0f : GetAxis(k), s_axes[k], 3f * Host.FrameTime);
 		}
 
 		internal static void Clear()
