@@ -53,7 +53,7 @@ public class Database : MonoBehaviour
 	/// </summary>
 	public static string GetAddStatsURL()
 	{
-		return Instance.m_serverURL + "stats?device=" + WWW.EscapeURL(SystemInfo.deviceUniqueIdentifier);
+		return Instance.m_serverURL + "stats?device=" + WWW.EscapeURL(Device.GUID);
 	}
 
 	public IEnumerator CheckNetworkConnection()

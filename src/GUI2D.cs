@@ -15,7 +15,6 @@ public class GUI2D : MonoBehaviour
 	public Transform m_rudderIndicator;
 	public float m_rudderIndicatorAngle = 35f;	// indicator turn at full rudder
 
-	public float m_rudder;
 	int m_buttonFrame = -10;
 	CameraSelect.CameraType m_cameraType;
 
@@ -92,7 +91,6 @@ public class GUI2D : MonoBehaviour
 	/// </summary>
 	public void SetRudder(float rudder)
 	{
-		m_rudder = rudder;
 		SubMovement.Instance.m_rudder = rudder;
 		m_rudderIndicator.localEulerAngles = new Vector3(0f, 0f, -rudder * m_rudderIndicatorAngle);
 	}

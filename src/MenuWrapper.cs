@@ -126,7 +126,8 @@ public class MenuWrapper : Menu
 	void Launch(GameSettings.e_GameType gameType, string level)
 	{
 		// a patrol left from an earlier game
-		if(GameObject.Find("Patrol")) Destroy(GameObject.Find("Patrol"));
+		GameObject patrol = GameObject.Find("Patrol");
+		if(patrol) Destroy(patrol);
 
 		GameSettings.SetGameType(gameType);
 		GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Random;

@@ -28,6 +28,8 @@ public class PatrolSubIcon : MonoBehaviour {
   private bool m_stopped = false;
   private Camera m_mapCamera;
   private Transform m_homeBaseMarker;
+  private Transform m_spotMarkers;      // GUIPatrol.Start makes both parents
+  private Transform m_resupplyMarkers;
   private GameObject m_touchedMarker;
   private float m_lastProgress;
   private bool m_started = false;
@@ -103,7 +105,11 @@ public class PatrolSubIcon : MonoBehaviour {
     m_lastProgress = patrol.m_progress;
 
     // Reaching a convoy report: that convoy is met at once.
-    foreach (Transform spot in GameObject.Find("Convoy Spotted Markers").transform) {
+    if (!m_spotMarkers) {
+      m_spotMarkers = GameObject.Find("Convoy Spotted Markers").transform;
+      m_resupplyMarkers = GameObject.Find("Resupply Markers").transform;
+    }
+    foreach (Transform spot in m_spotMarkers) {
       ConvoySpotMarker marker = spot.GetComponent<ConvoySpotMarker>();
       if (IsOver(spot) && marker != m_currentConvoySpot) {
         m_currentConvoySpot = marker;
@@ -116,7 +122,7 @@ public class PatrolSubIcon : MonoBehaviour {
     if (IsOver(m_homeBaseMarker)) {
       touched = m_homeBaseMarker.gameObject;
     }
-    foreach (Transform marker in GameObject.Find("Resupply Markers").transform) {
+    foreach (Transform marker in m_resupplyMarkers) {
       if (IsOver(marker)) {
         touched = marker.gameObject;
       }

@@ -19,6 +19,8 @@ public class Torpedo : MonoBehaviour
 	public float m_damage = 60f;
 	public float m_dudChance = 0.3f;
 
+	private Pathing m_targetPath;		// the target's, found once at launch
+	private ShipInfo m_targetInfo;
 	private float m_distanceRun;
 	private bool m_dud;
 
@@ -33,6 +35,11 @@ public class Torpedo : MonoBehaviour
 		go.transform.position = from;
 		go.transform.rotation = Quaternion.Euler(0f, heading, 0f);
 		torpedo.m_target = target;
+		if(target)
+		{
+			torpedo.m_targetPath = target.GetComponent<Pathing>();
+			torpedo.m_targetInfo = target.GetComponent<ShipInfo>();
+		}
 		torpedo.m_dud = GameSettings.Instance.m_dudTorpedoes && Random.value < torpedo.m_dudChance;
 		s_running.RemoveAll(t => t == null);	// those a level load took
 		s_running.Add(torpedo);
@@ -49,13 +56,11 @@ public class Torpedo : MonoBehaviour
 	/// </summary>
 	Vector3 GetAimPoint()
 	{
-		Pathing path = m_target.GetComponent<Pathing>();
-		ShipInfo info = m_target.GetComponent<ShipInfo>();
 		Vector3 aim = m_target.transform.position;
 		for(int i = 0; i < 3; i++)
 		{
 			float t = FlatDistance(aim) / m_speed;
-			aim = path ? path.GetProjectedPosition(t) : m_target.transform.position + m_target.transform.forward * info.Speed * t;
+			aim = m_targetPath ? m_targetPath.GetProjectedPosition(t) : m_target.transform.position + m_target.transform.forward * m_targetInfo.Speed * t;
 		}
 		return aim;
 	}
