@@ -18,7 +18,6 @@ static class Program
 		string saves = Path.Combine(Path.GetTempPath(), "game-host-saves");
 		Directory.CreateDirectory(saves);
 		string server = new StatsServer().Start(0);
-		Host.LogOut = Console.Out;
 		Levels.Install(saves, server);
 		Host.LoadLevel("Wrapper");
 		Host.Step();

@@ -16,17 +16,10 @@ public static class Messenger
 		s_listeners[name] = Delegate.Combine(d, handler);
 	}
 
-	public static void RemoveListener<T>(string name, Action<T> handler)
-	{
-		Delegate d;
-		if (s_listeners.TryGetValue(name, out d))
-			s_listeners[name] = Delegate.Remove(d, handler);
-	}
-
 	public static void Broadcast<T>(string name, T arg)
 	{
 		Delegate d;
-		if (s_listeners.TryGetValue(name, out d) && d != null)
+		if (s_listeners.TryGetValue(name, out d))
 			((Action<T>)d)(arg);
 	}
 }

@@ -1,11 +1,10 @@
 // Stand-in for the engine's audio: AudioClip, AudioSource and AudioListener. Nothing is heard; a source keeps
-// its play position in unscaled time (times pitch) and stops at the end of a clip that does not loop.
+// its play position in unscaled time and stops at the end of a clip that does not loop.
 namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
@@ -14,7 +13,6 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
 			return clip;
 		}
@@ -30,11 +28,10 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public float volume = 1f;
-		public float pitch = 1f;
 
 		float Elapsed
 		{
-			get { return m_paused ? m_pausedTime : (AudioListener.Clock - m_startClock) * pitch; }
+			get { return m_paused ? m_pausedTime : Time.realtimeSinceStartup - m_startClock; }
 		}
 
 		/// <summary>Play position in seconds within the clip.</summary>
@@ -53,7 +50,7 @@ namespace UnityEngine
 			set
 			{
 				m_pausedTime = value;
-				m_startClock = AudioListener.Clock - value / pitch;
+				m_startClock = Time.realtimeSinceStartup - value;
 			}
 		}
 
@@ -94,37 +91,8 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		static float s_pausedTotal;
-		static float s_pauseStart;
-		static bool s_pause;
-
-		static AudioListener()
-		{
-			Host.AddResetHook(() => { volume = 1f; s_pause = false; s_pausedTotal = 0f; });
-		}
+		static AudioListener() { Host.AddResetHook(() => volume = 1f); }
 
 		public static float volume = 1f;
-
-		/// <summary>Pauses every source; their play positions hold until it is lifted.</summary>
-		public static bool pause
-		{
-			get { return s_pause; }
-			set
-			{
-				if (value == s_pause)
-					return;
-				if (value)
-					s_pauseStart = Time.realtimeSinceStartup;
-				else
-					s_pausedTotal += Time.realtimeSinceStartup - s_pauseStart;
-				s_pause = value;
-			}
-		}
-
-		// Unscaled time that runs only while audio is not paused.
-		internal static float Clock
-		{
-			get { return Time.realtimeSinceStartup - s_pausedTotal - (s_pause ? Time.realtimeSinceStartup - s_pauseStart : 0f); }
-		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
 
-		public Vector3 center { get { return m_center; } set { m_center = value; } }
 		public Vector3 size { get { return m_extents * 2f; } set { m_extents = value * 0.5f; } }
 		public Vector3 extents { get { return m_extents; } set { m_extents = value; } }
 		// Setting one corner keeps the other.
@@ -21,14 +20,7 @@ namespace UnityEngine
 			m_center = min + m_extents;
 		}
 
-		public bool Contains(Vector3 p)
-		{
-			Vector3 lo = min, hi = max;
-			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-		}
-
 		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
 		/// <summary>The world box around a local box under a transform (its position, rotation and scale).</summary>
 		internal static Bounds ToWorld(Transform t, Bounds local)

@@ -9,12 +9,9 @@ namespace UnityEngine
 		/// <summary>Vertical field of view in degrees.</summary>
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public bool orthographic;
 		/// <summary>Half the view's height in world units when orthographic.</summary>
 		public float orthographicSize = 5f;
-		public float depth;
-		public int cullingMask = -1;
 
 		/// <summary>The first enabled camera tagged "MainCamera", or null.</summary>
 		public static Camera main

@@ -1,5 +1,6 @@
 // Stand-in for the engine's colliders: Collider, BoxCollider, CapsuleCollider and MeshCollider. No physics runs;
-// each gives its world bounds from its shape and the transform's position, rotation and scale.
+// a box gives its world bounds from its shape and the transform's position, rotation and scale (the others
+// hold no shape: nothing in the game sets or reads one).
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -14,35 +15,12 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
+		internal override Bounds LocalBounds { get { return new Bounds(Vector3.zero, size); } }
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		/// <summary>The axis the capsule runs along: 0 x, 1 y, 2 z.</summary>
-		public int direction = 1;
+	public class CapsuleCollider : Collider { }
 
-		internal override Bounds LocalBounds
-		{
-			get
-			{
-				Vector3 size = new Vector3(radius * 2f, radius * 2f, radius * 2f);
-				size[direction] = Mathf.Max(height, radius * 2f);
-				return new Bounds(center, size);
-			}
-		}
-	}
-
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
-
-		internal override Bounds LocalBounds { get { return sharedMesh != null ? sharedMesh.bounds : base.LocalBounds; } }
-	}
+	public class MeshCollider : Collider { }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour (scripts, coroutines).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

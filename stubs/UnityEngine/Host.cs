@@ -201,6 +201,12 @@ namespace UnityEngine
 				}
 			}
 			s_pendingDestroy.Clear();
+			Sweep();
+		}
+
+		/// <summary>Forgets destroyed objects and scripts and stops their coroutines.</summary>
+		static void Sweep()
+		{
 			s_objects.RemoveAll(g => g.m_destroyed);
 			s_behaviours.RemoveAll(b => b.m_destroyed);
 			StopDeadCoroutines();
@@ -219,9 +225,7 @@ namespace UnityEngine
 			ProcessDestroys();
 			foreach (GameObject g in s_objects)
 				if (g.m_transform.m_parent == null && !g.m_outside && !g.m_keep) MarkDestroyed(g);
-			s_objects.RemoveAll(g => g.m_destroyed);
-			s_behaviours.RemoveAll(b => b.m_destroyed);
-			StopDeadCoroutines();
+			Sweep();
 			s_coroutines.RemoveAll(c => c.m_done);
 			s_level = name;
 			Time.s_levelTime = 0;

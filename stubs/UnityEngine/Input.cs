@@ -59,7 +59,6 @@ namespace UnityEngine
 		public static bool GetButton(string buttonName) { return Held(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return s_down.Contains(buttonName); }
 		public static bool GetButtonUp(string buttonName) { return s_up.Contains(buttonName); }
-		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 		public static bool GetMouseButton(int button) { return Held(button); }
 		public static bool GetMouseButtonDown(int button) { return s_down.Contains(button); }

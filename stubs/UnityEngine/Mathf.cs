@@ -8,17 +8,12 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
@@ -30,7 +25,6 @@ namespace UnityEngine
 		// Round and RoundToInt take halves to the even neighbour, as the engine does.
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -40,12 +34,6 @@ namespace UnityEngine
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float v) { return a != b ? Clamp01((v - a) / (b - a)) : 0f; }
-
-		public static float LerpAngle(float a, float b, float t)
-		{
-			return a + DeltaAngle(a, b) * Clamp01(t);
-		}
 
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
@@ -75,45 +63,6 @@ namespace UnityEngine
 			if (d > 180f)
 				d -= 360f;
 			return d;
-		}
-
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-		}
-
-		/// <summary>Critically damped spring toward target; velocity carries between calls.</summary>
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float originalTarget = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			// Don't overshoot the target.
-			if (originalTarget - current > 0f == output > originalTarget)
-			{
-				output = originalTarget;
-				currentVelocity = (output - originalTarget) / deltaTime;
-			}
-			return output;
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
 		}
 	}
 }

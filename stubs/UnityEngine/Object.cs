@@ -71,11 +71,17 @@ namespace UnityEngine
 			foreach (Transform child in go.m_transform.m_children) Collect(child.m_gameObject, map);
 		}
 
+		static Dictionary<Type, List<FieldInfo>> s_fields = new Dictionary<Type, List<FieldInfo>>();
+
 		static void CopyFields(object src, object dst, Dictionary<object, object> map)
 		{
-			for (Type t = src.GetType(); t != typeof(object); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(dst, Remap(f.GetValue(src), map));
+			List<FieldInfo> fields;
+			if (!s_fields.TryGetValue(src.GetType(), out fields)) {
+				fields = s_fields[src.GetType()] = new List<FieldInfo>();
+				for (Type t = src.GetType(); t != typeof(object); t = t.BaseType)
+					fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+			}
+			foreach (FieldInfo f in fields) f.SetValue(dst, Remap(f.GetValue(src), map));
 		}
 
 		/// <summary>Points references into the source hierarchy at the copies; lists and arrays become new copies.</summary>

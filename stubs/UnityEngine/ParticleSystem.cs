@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public class ParticleSystem : Component
 	{
-		// A stretch of steady emission (Rate a second from Start to End), or a burst (Start == End, Rate particles).
+		// A stretch of steady emission: Rate a second from Start to End.
 		struct Span
 		{
 			public float Start, End, Rate;
@@ -27,7 +27,6 @@ namespace UnityEngine
 		public float startSpeed = 5f;
 		public float startSize = 1f;
 		public float startLifetime = 5f;
-		public Color startColor = Color.white;
 		public int maxParticles = 1000;
 
 		public float emissionRate { get { return m_emissionRate; } set { Advance(); m_emissionRate = value; } }
@@ -42,12 +41,7 @@ namespace UnityEngine
 				Advance();
 				float now = Time.time, born = now - startLifetime, count = 0f;
 				foreach (Span s in m_spans)
-				{
-					if (s.Start == s.End)
-						count += s.Start > born ? s.Rate : 0f;
-					else
-						count += s.Rate * Mathf.Max(0f, s.End - Mathf.Max(s.Start, born));
-				}
+					count += s.Rate * Mathf.Max(0f, s.End - Mathf.Max(s.Start, born));
 				return Mathf.Min((int)(count + 0.001f), maxParticles);
 			}
 		}
@@ -55,7 +49,6 @@ namespace UnityEngine
 		public void Play() { Advance(); m_playing = true; }
 		public void Stop() { Advance(); m_playing = false; }
 		public void Clear() { Advance(); m_spans.Clear(); }
-		public void Emit(int count) { Advance(); m_spans.Add(new Span(Time.time, Time.time, count)); }
 
 		// Records the emission since the last call and drops what has all died.
 		void Advance()

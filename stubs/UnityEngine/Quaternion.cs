@@ -113,61 +113,12 @@ namespace UnityEngine
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		/// <summary>Angle in degrees between two rotations.</summary>
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			if (m < Mathf.Epsilon)
 				return identity;
 			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0f)
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			float cos = Dot(a, b);
-			if (cos < 0f)
-			{
-				cos = -cos;
-				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			}
-			float wa, wb;
-			if (cos > 0.9995f)
-			{
-				wa = 1f - t;
-				wb = t;
-			}
-			else
-			{
-				float theta = (float)Math.Acos(cos);
-				float sin = (float)Math.Sin(theta);
-				wa = (float)Math.Sin((1f - t) * theta) / sin;
-				wb = (float)Math.Sin(t * theta) / sin;
-			}
-			return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-				return to;
-			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)

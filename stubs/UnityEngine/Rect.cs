@@ -10,17 +10,6 @@ namespace UnityEngine
 
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-		// Setting a min edge keeps the opposite edge where it was.
-		public float xMin { get { return x; } set { float xm = xMax; x = value; width = xm - x; } }
-		public float yMin { get { return y; } set { float ym = yMax; y = value; height = ym - y; } }
-		public float xMax { get { return x + width; } set { width = value - x; } }
-		public float yMax { get { return y + height; } set { height = value - y; } }
-
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
-
 		public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Rect && (Rect)o == this; }

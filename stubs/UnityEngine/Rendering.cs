@@ -73,7 +73,6 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string propertyName, Color value) { m_colors[propertyName] = value; }
 		public Color GetColor(string propertyName)
@@ -114,18 +113,9 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		/// <summary>The part of the texture the sprite shows, in pixels.</summary>
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			Sprite s = new Sprite();
-			s.texture = texture;
-			s.rect = rect;
-			s.pivot = pivot;
-			return s;
+			return new Sprite();
 		}
 	}
 
@@ -138,8 +128,6 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0];
-		public Vector3[] normals = new Vector3[0];
-		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public Bounds bounds;
 		internal MeshFilter m_owner;
@@ -149,27 +137,8 @@ namespace UnityEngine
 		public void Clear()
 		{
 			vertices = new Vector3[0];
-			normals = new Vector3[0];
-			uv = new Vector2[0];
 			triangles = new int[0];
 			bounds = new Bounds();
-		}
-
-		/// <summary>Each vertex normal is the normalised sum of the normals of the triangles that use it.</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[vertices.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3)
-			{
-				int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-				Vector3 face = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
-				n[a] += face;
-				n[b] += face;
-				n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i].Normalize();
-			normals = n;
 		}
 
 		public void RecalculateBounds()
@@ -190,8 +159,6 @@ namespace UnityEngine
 			Mesh m = new Mesh();
 			m.name = name + " Instance";
 			m.vertices = (Vector3[])vertices.Clone();
-			m.normals = (Vector3[])normals.Clone();
-			m.uv = (Vector2[])uv.Clone();
 			m.triangles = (int[])triangles.Clone();
 			m.bounds = bounds;
 			return m;

@@ -86,14 +86,9 @@ namespace UnityEngine
 			return t;
 		}
 
-		public void Rotate(float x, float y, float z) { m_localRotation = Normalized(m_localRotation * Quaternion.Euler(x, y, z)); }
+		public void Rotate(float x, float y, float z) { m_localRotation = Quaternion.Normalize(m_localRotation * Quaternion.Euler(x, y, z)); }
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
-		public void Rotate(Vector3 axis, float angle) { m_localRotation = Normalized(m_localRotation * Quaternion.AngleAxis(angle, axis)); }
-		static Quaternion Normalized(Quaternion q)
-		{
-			float m = Mathf.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
+		public void Rotate(Vector3 axis, float angle) { m_localRotation = Quaternion.Normalize(m_localRotation * Quaternion.AngleAxis(angle, axis)); }
 
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)

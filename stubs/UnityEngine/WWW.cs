@@ -30,7 +30,6 @@ namespace UnityEngine
 			});
 		}
 
-		public bool isDone { get { return m_done; } }
 		public string text { get { return m_done ? m_text : ""; } }
 		public string error { get { return m_done ? m_error : null; } }
 
