@@ -270,6 +270,7 @@ public static class Levels
 		gui.m_GUIcamNoZoom = Cam("GUICamNoZoom", hud, Vector3.zero).gameObject;
 		gui.m_GUIcamNoZoom.GetComponent<Camera>().orthographic = true;
 		gui.m_scopeButton = Make("ScopeButton", hud);
+		gui.m_deckGunButton = Make("DeckGunButton", hud);
 		gui.m_rudderIndicator = Make("RudderIndicator", hud).transform;
 		Transform info = Make("Info", Make("ShipInfoCard", hud).transform).transform;
 		foreach (string field in new[] { "Name", "Class", "Displacement", "Speed", "Heading", "Range", "Bearing" })

@@ -216,7 +216,7 @@ public class ConvoyDestroyer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pings every m_pingInterval; a sub inside sonar range answers unless a blast has just deafened
+	/// Pings every m_pingInterval; a live decoy, or else the sub, inside sonar range answers unless a blast has just deafened
 	/// the sonar. Rings show with GameSettings.m_visibleSonar.
 	/// </summary>
 	void UpdateSonar()
@@ -238,16 +238,26 @@ public class ConvoyDestroyer : MonoBehaviour
 			}
 		}
 
-		float distance = FlatDistance(SubMovement.Position);
+		// a live decoy in range answers in the sub's place
+		bool decoy = SubWeapons.Instance.DecoyAnswers(transform.position, m_sonarRange);
+		Vector3 contact = decoy ? SubWeapons.Instance.m_decoyPosition : SubMovement.Position;
+		float distance = FlatDistance(contact);
 		if(distance > m_sonarRange || Time.timeSinceLevelLoad - DepthCharge.s_lastNoiseTime < m_noiseDeafTime)
 		{
 			return;
 		}
-		GameStats.currentConvoy.subPinged++;
-		SubSighted(SubMovement.Position);
+		if(decoy)
+		{
+			GameStats.currentConvoy.decoyPinged++;
+		}
+		else
+		{
+			GameStats.currentConvoy.subPinged++;
+		}
+		SubSighted(contact);
 		if(visible)
 		{
-			Transform reply = FXManager.Instance.SpawnFX(FXManager.Instance.m_pingRingReply, SubMovement.Position);
+			Transform reply = FXManager.Instance.SpawnFX(FXManager.Instance.m_pingRingReply, contact);
 			if(reply)
 			{
 				reply.GetComponent<PingRingReply>().ShowPingBounce(distance / PingRing.m_pingSpeed, m_sonarRange, transform.position);

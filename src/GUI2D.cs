@@ -12,6 +12,7 @@ public class GUI2D : MonoBehaviour
 	public tk2dTextMesh m_timeScaleText;
 	public GameObject m_GUIcamNoZoom;	// GUI camera that doesn't zoom; HUD markers are placed through it
 	public GameObject m_scopeButton;
+	public GameObject m_deckGunButton;
 	public Transform m_rudderIndicator;
 	public float m_rudderIndicatorAngle = 35f;	// indicator turn at full rudder
 
@@ -49,13 +50,13 @@ public class GUI2D : MonoBehaviour
 
 	void Update()
 	{
-		if(CameraSelect.m_currentCameraType != m_cameraType)
+		if(CameraSelect.m_currentCameraType != m_cameraType || m_deckGunButton.activeSelf != DeckGunViewEnabled())
 			UpdateGUIVisibility();
 	}
 
 	/// <summary>
 	/// Shows the HUD parts that fit the view and the sub: the zoom readout in the zooming views, the
-	/// periscope button while the scope can be used.
+	/// periscope button while the scope can be used, the deck gun button while its view can.
 	/// </summary>
 	public static void UpdateGUIVisibility()
 	{
@@ -64,6 +65,16 @@ public class GUI2D : MonoBehaviour
 		gui.m_ZoomText.gameObject.SetActive(gui.m_cameraType == CameraSelect.CameraType.Periscope
 			|| gui.m_cameraType == CameraSelect.CameraType.Bridge);
 		gui.m_scopeButton.SetActive(CameraSelect.GetPeriscopeEnabled());
+		gui.m_deckGunButton.SetActive(DeckGunViewEnabled());
+	}
+
+	/// <summary>
+	/// The deck gun's view: surfaced, with the gun not destroyed.
+	/// </summary>
+	static bool DeckGunViewEnabled()
+	{
+		return !SubMovement.Instance.m_submerged
+			&& SubDamage.Instance.GetDamageState(SubDamage.e_Location.deckGun) < SubDamage.e_DamageState.D;
 	}
 
 	/// <summary>
@@ -139,13 +150,22 @@ public class GUI2D : MonoBehaviour
 		}
 	}
 
+	public void DeckGunButtonPressed()
+	{
+		ButtonPressed();
+		if(DeckGunViewEnabled())
+			CameraSelect.SelectCamera(CameraSelect.CameraType.DeckGun);
+	}
+
 	/// <summary>
-	/// Opens the in-game menu, unless the mission is already being left.
+	/// Opens the in-game menu (the tutorial's in the Tutorial), unless the mission is already being left.
 	/// </summary>
 	public void MenuButtonPressed()
 	{
 		ButtonPressed();
-		if(GUIMenu.Instance.m_mode == GUIMenu.Mode.Main)
+		if(GameState.State == GameState.e_GameState.Tutorial)
+			MenuTutorial.Instance.MenuButtonPressed();
+		else if(GUIMenu.Instance.m_mode == GUIMenu.Mode.Main)
 			GUIMenu.Instance.ShowMenu();
 	}
 

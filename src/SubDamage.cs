@@ -53,7 +53,7 @@ public class SubDamage : MonoBehaviour
 	LocationDamage[] m_locations = {
 		new LocationDamage(e_Location.foreTorpedo, "Bow torpedo tubes", "Destroyed, they fire no torpedoes ahead.", false),
 		new LocationDamage(e_Location.aftTorpedo, "Stern torpedo tube", "Destroyed, it fires no torpedoes astern.", false),
-		new LocationDamage(e_Location.periscope, "Periscope", "Damaged, it cannot zoom; destroyed, it cannot be used.", true),
+		new LocationDamage(e_Location.periscope, "Periscope", "Destroyed, it cannot be used.", true),
 		new LocationDamage(e_Location.deckGun, "Deck gun", "Destroyed, it cannot fire.", true),
 		new LocationDamage(e_Location.engine, "Engines", "Destroyed, top speed is halved.", false),
 		new LocationDamage(e_Location.flooding, "Pressure hull", "Flooding: you cannot disengage until it is repaired.", true)

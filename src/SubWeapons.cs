@@ -21,7 +21,10 @@ public class SubWeapons : MonoBehaviour
 	public float m_fireArc = 45f;		// degrees either side of the bow (or the stern) the tubes can aim
 	public float m_spreadAngle = 3f;	// degrees between the torpedoes of a spread
 	public int m_spreadCount = 3;
+	public float m_decoyTime = 60f;		// seconds a decoy's noise lasts
 
+	public Vector3 m_decoyPosition;		// where the last decoy was let go
+	float m_decoyEndTime;
 	DeckGunFire m_deckGun;
 
 	private static SubWeapons instance;
@@ -205,8 +208,8 @@ public class SubWeapons : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Submerged only: the decoy's noise stays where it was let go, and the escorts hunting the sub
-	/// go for it.
+	/// Submerged only: the decoy's noise stays where it was let go for m_decoyTime, and answers the
+	/// escorts' pings that reach it in the sub's place.
 	/// </summary>
 	public void FireDecoy()
 	{
@@ -214,16 +217,21 @@ public class SubWeapons : MonoBehaviour
 		{
 			return;
 		}
-		foreach(ConvoyDestroyer escort in Convoy.Instance.m_convoyDestroyers)
-		{
-			if(escort.IsEngaged())
-			{
-				escort.SubSighted(transform.position);
-			}
-		}
+		m_decoyPosition = transform.position;
+		m_decoyEndTime = Time.timeSinceLevelLoad + m_decoyTime;
 		m_decoyCount--;
 		GameStats.currentConvoy.decoysFired++;
 		KeepPatrolAmmo();
+	}
+
+	/// <summary>
+	/// Whether a live decoy lies within range of a ping sent from the given point.
+	/// </summary>
+	public bool DecoyAnswers(Vector3 from, float range)
+	{
+		Vector3 d = m_decoyPosition - from;
+		d.y = 0f;
+		return Time.timeSinceLevelLoad < m_decoyEndTime && d.magnitude <= range;
 	}
 
 	/// <summary>

@@ -270,6 +270,56 @@ public class SubTests : World
 		Assert.Equal(140f, Convoy.Instance.m_convoyShips[1].Health);	// the shell hit Bree
 	}
 
+	[Fact]
+	public void Weapons_ADecoyAnswersTheEscortsPingsUntilItDiesOut()
+	{
+		Start("Patrol");	// a patrol's encounter keeps its stats
+		Patrol.m_convoyShipCounts = new Vector2(1, 1);
+		Host.LoadLevel("RandomMission");
+		Host.Run(5);	// past the sonar's deaf time at the start
+		ConvoyDestroyer escort = Convoy.Instance.m_convoyDestroyers[0];
+		ShipInfo escortInfo = ShipInfo.Get(escort);
+		Transform sub = SubMovement.Instance.transform;
+		Vector3 start = sub.position = escort.transform.position + new Vector3(-400, -12, 0);
+		escort.SubSighted(new Vector3(0, 0, -5000));
+		Host.Step();	// the hunt's first ping finds the sub
+		Vector3 decoy = sub.position = start + new Vector3(-200, 0, -200);
+		Press("Launch Decoy");
+		Assert.True(Vector3.Distance(start, escortInfo.GetSubSighting()) < 1f);	// launching gives nothing away
+		sub.position = start + new Vector3(200, 0, -400);
+		Host.Run(6);
+		Assert.True(Vector3.Distance(decoy, escortInfo.GetSubSighting()) < 1f);
+		Assert.True(Vector3.Distance(decoy, Object.FindObjectOfType<PingRingReply>().transform.position) < 1f);
+		Assert.Equal(1, GameStats.currentConvoy.decoyPinged);
+		Assert.Equal(1, GameStats.currentConvoy.subPinged);
+		Host.Run(60);	// died out: the sub answers again
+		Assert.True(Vector3.Distance(sub.position, escortInfo.GetSubSighting()) < 1f);
+		Assert.True(GameStats.currentConvoy.subPinged > 1);
+	}
+
+	[Fact]
+	public void Cameras_TheDeckGunViewOnlySurfacedWithTheGunWhole()
+	{
+		Start("Challenge1");
+		GameObject hud = GameObject.Find("GUI2D");
+		hud.SendMessage("DeckGunButtonPressed");
+		Assert.NotEqual(Cam.DeckGun, CameraSelect.m_currentCameraType);
+		Assert.False(GUI2D.Instance.m_deckGunButton.activeSelf);
+		Hold("Depth", 1, 0.1f);	// surface
+		Host.Run(7);
+		Assert.True(GUI2D.Instance.m_deckGunButton.activeSelf);
+		hud.SendMessage("DeckGunButtonPressed");
+		Assert.Equal(Cam.DeckGun, CameraSelect.m_currentCameraType);
+		Press("Switch View");
+		Assert.Equal(Cam.Chart, CameraSelect.m_currentCameraType);
+		SubDamage.Instance.DamageLocation(SubDamage.e_Location.deckGun);
+		SubDamage.Instance.DamageLocation(SubDamage.e_Location.deckGun);
+		Host.Step();
+		Assert.False(GUI2D.Instance.m_deckGunButton.activeSelf);
+		hud.SendMessage("DeckGunButtonPressed");
+		Assert.Equal(Cam.Chart, CameraSelect.m_currentCameraType);
+	}
+
 	[Theory]
 	[InlineData(90f, 8)]
 	[InlineData(180f, 7)]

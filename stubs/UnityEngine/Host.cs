@@ -56,6 +56,7 @@ namespace UnityEngine
 			s_heldAwake = null;
 			s_inFrame = false;
 			s_level = "";
+			Log.Clear();
 			Input.Clear();
 			Time.Clear();
 			foreach (Action hook in s_resetHooks.ToArray()) hook();

@@ -2,7 +2,7 @@
 // the Down/Up queries are true during the one frame after the state changed. An axis away from 0 also
 // holds the button of the same name, as an axis's keys do. GetAxis moves toward the value the host set at
 // 3 units a second, snapping to 0 when reversed (the engine's keyboard axes), so it still reads the old sign in the frame a key is let go;
-// GetAxisRaw gives the set value at once.
+// axes named "Mouse ..." are raw deltas, read as set, unsmoothed; GetAxisRaw gives the set value at once.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,7 +54,7 @@ namespace UnityEngine
 			touchCount = 0;
 		}
 
-		public static float GetAxis(string axisName) { float v; return s_smoothed.TryGetValue(axisName, out v) ? v : 0f; }
+		public static float GetAxis(string axisName) { float v; return axisName.StartsWith("Mouse ") ? GetAxisRaw(axisName) : s_smoothed.TryGetValue(axisName, out v) ? v : 0f; }
 		public static float GetAxisRaw(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
 		public static bool GetButton(string buttonName) { return Held(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return s_down.Contains(buttonName); }
