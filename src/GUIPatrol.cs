@@ -142,6 +142,7 @@ public class GUIPatrol : MonoBehaviour {
     // Runs on every load so a resumed patrol heads for its saved target, overriding the initial
     // destination set just above.
     PatrolSubIcon.SetDestination(Patrol.Instance.m_targetDestination);
+    PositionMapCamera();
     UpdateAmmoText();
   }
 
@@ -206,8 +207,9 @@ public class GUIPatrol : MonoBehaviour {
   public int GetUnusedPointIndex() {
 
     // if we don't have enough resupplyPoints to avoid repeats, clear out the list
-    if (Patrol.Instance.m_convoyReports.Count >= Instance.m_resupplyPointParent.childCount - 1) {
+    if (Patrol.Instance.m_convoyReports.Count + Patrol.Instance.m_resupplyPoints.Count >= Instance.m_resupplyPointParent.childCount - 1) {
       Patrol.Instance.m_convoyReports.Clear();
+      Patrol.Instance.m_convoyReportTimes.Clear();
     }
     if (Patrol.Instance.m_resupplyPoints.Count >= Instance.m_resupplyPointParent.childCount - 1) {
       Patrol.Instance.m_resupplyPoints.Clear();

@@ -39,7 +39,7 @@ public class MenuPatrol : Menu {
   /// Closes the menu. A box it hid comes back and keeps the game paused until answered.
   /// </summary>
   public void Back() {
-    CloseMenu(m_reactivateObjects == null);
+    CloseMenu(m_reactivateObjects == null || m_reactivateObjects.Count == 0);
     if (m_reactivateObjects != null) {
       foreach (GameObject obj in m_reactivateObjects) {
         obj.SetActive(true);

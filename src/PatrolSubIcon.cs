@@ -58,9 +58,11 @@ public class PatrolSubIcon : MonoBehaviour {
   }
 
   /// <summary>
-  /// Sets the patrol's target and moves the destination marker there.
+  /// Sets the patrol's target, kept inside the map, and moves the destination marker there.
   /// </summary>
   public static void SetDestination(Vector3 destination) {
+    destination.x = Mathf.Clamp(destination.x, GUIPatrol.MapBounds.min.x, GUIPatrol.MapBounds.max.x);
+    destination.y = Mathf.Clamp(destination.y, GUIPatrol.MapBounds.min.y, GUIPatrol.MapBounds.max.y);
     destination.z = Instance.transform.position.z;
     Patrol.Instance.m_targetDestination = destination;
     GUIPatrol.Instance.m_destinationMarker.position = destination;

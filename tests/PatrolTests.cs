@@ -239,19 +239,52 @@ public class PatrolTests : World
 		Patrol p = StartPatrol();
 		if (menuOpen)
 			Key(KeyCode.Escape);
-		Host.SetMousePosition(new Vector3(612, 384, 0));	// 100 pixels right of the map camera's centre
+		Host.SetMousePosition(new Vector3(612, 384, 0));	// 100 pixels right of the map camera's centre, kept inside the map
 		Host.SetMouseButton(0, true);
 		Host.Step();
 		Host.SetMouseButton(0, false);
 		Host.Run(1f);
 
-		Vector3 target = menuOpen ? GameObject.Find("InitialDestination").transform.position : Home + new Vector3(78.125f, 0, 0);
+		Vector3 target = menuOpen ? GameObject.Find("InitialDestination").transform.position : new Vector3(-200 + 78.125f, -150, 0);
 		Assert.Equal(target.x, p.m_targetDestination.x, 1);
 		Assert.Equal(target.y, p.m_targetDestination.y, 1);
 		Assert.Equal(p.m_targetDestination, GUIPatrol.Instance.m_destinationMarker.position);
 		Vector3 icon = PatrolSubIcon.Instance.transform.position;
 		Assert.InRange(Vector3.Distance(Home, icon), menuOpen ? 0f : 10f, menuOpen ? 1f : 11f);
-		Assert.Equal(-300f, icon.y, 0);
+	}
+
+	[Fact]
+	public void DestinationAndFirstViewKeptInsideTheMap()
+	{
+		Patrol p = StartPatrol();
+		Assert.Equal(new Vector3(-200, -150, -10), GameObject.Find("MapCamera").transform.position);
+		PatrolSubIcon.SetDestination(new Vector3(-797, -597, 0));
+		Assert.Equal(new Vector3(-600, -450, 0), p.m_targetDestination);
+	}
+
+	[Fact]
+	public void ReportsAndResupplyPointsFillingTheMapStillLeaveAFreePoint()
+	{
+		Patrol p = StartPatrol();
+		p.m_convoyReports = Enumerable.Range(0, 10).Where(i => !p.m_resupplyPoints.Contains(i)).ToList();
+		p.m_convoyReportTimes = p.m_convoyReports.ToList();
+		int idx = GUIPatrol.Instance.GetUnusedPointIndex();
+		Assert.DoesNotContain(idx, p.m_resupplyPoints.Concat(p.m_convoyReports));
+		Assert.Equal(p.m_convoyReports.Count, p.m_convoyReportTimes.Count);
+	}
+
+	/// <summary>The engine fills a level object's public list field with an empty list.</summary>
+	[Fact]
+	public void ResumeWithAnEmptyHiddenListUnpauses()
+	{
+		StartPatrol();
+		MenuPatrol.Instance.m_reactivateObjects = new List<GameObject>();
+		Key(KeyCode.Escape);
+		Assert.Equal(0f, Time.timeScale);
+		Host.ClickGUI("Resume");
+		Host.Step();
+		Assert.False(Menu.IsOpen());
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
