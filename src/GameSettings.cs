@@ -869,6 +869,7 @@ public class GameSettings : MonoBehaviour {
 			,GetGameTypeUnlockSaveString(e_GameType.Patrol)
 			,GetGameTypeUnlockSaveString(e_GameType.RandomMission)
 			,"UnlockProgressChallenge/"
+			,"ChallengeBestTime/"
 			,"ComputerTargeting"
 			,"DudTorpedoes"
 			,"VisibleSearchState"

@@ -4,8 +4,8 @@ using System.Collections;
 /// <summary>
 /// The main menu ("MenuWrapper" object in the "Wrapper" level, where the game starts).
 /// Main: Play, Tutorial, Settings. Play: Random Mission and War Patrol (each only when bought,
-/// otherwise the store opens), Challenges, Store. Difficulty: the unlocked difficulties of the mode
-/// picked. Settings: volume, factory reset.
+/// otherwise the store opens), Challenges, High Scores, Store. Difficulty: the unlocked difficulties
+/// of the mode picked. Settings: volume, factory reset.
 /// </summary>
 public class MenuWrapper : Menu
 {
@@ -60,6 +60,7 @@ public class MenuWrapper : Menu
 			AddButton("Random Mission", delegate { PickDifficulty(GameSettings.e_GameType.RandomMission, Purchasing.RANDOM_MISSION); });
 			AddButton("War Patrol", delegate { PickDifficulty(GameSettings.e_GameType.Patrol, Purchasing.WAR_PATROL); });
 			AddButton("Challenges", ChallengeMenu.Show);
+			AddButton("High Scores", delegate { StartCoroutine(ShowHighScores()); });
 			AddButton("Store", GUIPurchasing.Show);
 			AddButton("Back", Back);
 			break;
@@ -135,6 +136,16 @@ public class MenuWrapper : Menu
 		GameSettings.Instance.m_startSubmerged = true;
 		CloseMenu(false);
 		LoadingScreen.loadLevel(level, 1f);
+	}
+
+	/// <summary>
+	/// This device's patrol scores on the current difficulty, until closed.
+	/// </summary>
+	IEnumerator ShowHighScores()
+	{
+		CloseMenu(false);
+		yield return StartCoroutine(Highscores.Instance.Show(Highscores.e_Mode.Local, GameSettings.Difficulty, GameSettings.e_GameType.Patrol, 0, 0, 0));
+		ShowMenu(false);
 	}
 
 	IEnumerator FactoryReset()

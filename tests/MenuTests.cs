@@ -15,6 +15,7 @@ using Diff = GameSettings.e_Difficulty;
 public class MenuTests : World
 {
 	static readonly string W = Colors.ColorToHex(Color.white);
+	const string PlayItems = "Random Mission,War Patrol,Challenges,High Scores,Store,Back";
 
 	static void Click(string caption)
 	{
@@ -59,7 +60,7 @@ public class MenuTests : World
 		Start("Wrapper");
 		Assert.Equal("Play,Tutorial,Settings", Items());
 		Click("Play");
-		Assert.Equal("Random Mission,War Patrol,Challenges,Store,Back", Items());
+		Assert.Equal(PlayItems, Items());
 		Click(mode);
 		Assert.False(Menu.IsOpen());
 		Assert.True(GUIPurchasing.Instance.gameObject.activeSelf);
@@ -79,7 +80,7 @@ public class MenuTests : World
 		Click("War Patrol");
 		Assert.Equal(items, Items());
 		Key(KeyCode.Escape);
-		Assert.Equal("Random Mission,War Patrol,Challenges,Store,Back", Items());
+		Assert.Equal(PlayItems, Items());
 	}
 
 	/// <summary>Old saves carry a zig-zag on and normal speeds; patched, they are the custom settings.</summary>
@@ -227,7 +228,7 @@ public class MenuTests : World
 
 		Key(KeyCode.Escape);
 		Assert.False(store.gameObject.activeSelf);
-		Assert.Equal("Random Mission,War Patrol,Challenges,Store,Back", Items());
+		Assert.Equal(PlayItems, Items());
 		Click("War Patrol");
 		Assert.True(store.gameObject.activeSelf);
 	}
@@ -350,6 +351,7 @@ public class MenuTests : World
 		GameSettings.AdvanceProgress(Kind.RandomMission);
 		GameSettings.AdvanceProgress(Kind.Challenge, 1);
 		GameSettings.SaveUserName("Ann");
+		Highscores.SaveLocalChallengeScore(75f);
 		Click("Settings");
 		Click("Factory Reset");
 		Assert.True(GUIYesNoBox.IsOpen);
@@ -359,10 +361,27 @@ public class MenuTests : World
 		Assert.Equal(kept ? 1 : 0, GameSettings.GetProgress(Kind.RandomMission));
 		Assert.Equal(kept ? 1 : 0, GameSettings.GetProgress(Kind.Challenge, 1));
 		Assert.Equal(kept ? "Ann" : "", GameSettings.LoadUserName());
+		Assert.Equal(kept ? 75f : 0f, Highscores.GetChallengeBestTime(0, Diff.Medium));
 		Assert.Equal("Volume,Factory Reset,Back", Items());
 	}
 
 	// ---- game stats and high scores ----
+
+	[Fact]
+	public void HighScores_ThePlayListShowsThisDevicesPatrolScores_EscapeClosesBackToTheMenu()
+	{
+		Start("Wrapper");
+		ScoreCard.AddShip(new ScoreCard.ScoreShip("Ada", "Freighter", 5000));
+		Highscores.SaveLocalPatrolScore();
+		Click("Play");
+		Click("High Scores");
+		Assert.True(Highscores.IsOpen);
+		List<string[]> rows = (List<string[]>)typeof(Highscores).GetField("m_rows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Highscores.Instance);
+		Assert.Equal(5000.ToString("N0"), Assert.Single(rows)[2]);
+		Key(KeyCode.Escape);
+		Assert.False(Highscores.IsOpen);
+		Assert.Equal(PlayItems, Items());
+	}
 
 	[Fact]
 	public void GameStats_ConvoysSavedAndLoaded_AndSummarised()
