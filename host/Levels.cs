@@ -12,6 +12,8 @@ public static class Levels
 	static Challenge[] s_challenges;
 	static GameObject s_resupplyMarker, s_spotMarker;
 	static Transform s_pingRing, s_pingReply, s_lastKnown;
+	/// <summary>The GameSettings object's m_displayDebug, as a level's scene sets it (the host's --debug).</summary>
+	public static bool DisplayDebug;
 	static readonly string[] s_names = { "Ada", "Bree", "Cora", "Dale", "Edda", "Faro", "Gala", "Hale", "Iona", "Juno" };
 
 	/// <summary>
@@ -137,7 +139,7 @@ public static class Levels
 	static void Common(GameState.e_GameState state)
 	{
 		if (!GameObject.Find("GameSettings"))
-			Make("GameSettings", null, typeof(GameSettings));
+			Make("GameSettings", null, typeof(GameSettings)).GetComponent<GameSettings>().m_displayDebug = DisplayDebug;
 		(GameObject.Find("Database") ?? Make("Database", null, typeof(Database))).GetComponent<Database>().m_serverURL = s_serverUrl;
 		SetUp(Make("GameInfo", null, typeof(GameInfo)).GetComponent<GameInfo>());
 		Make("PrefabManager", null, typeof(PrefabManager)).GetComponent<PrefabManager>().m_prefabs = s_prefabs;
@@ -221,6 +223,7 @@ public static class Levels
 		Make("Light", Make("Clear", lighting).transform, typeof(Light));
 		Make("Light", Make("Overcast", lighting).transform, typeof(Light)).GetComponent<Light>().intensity = 0.6f;
 		Mesh("Water_Low", null, typeof(WaterMesh));
+		Mesh("Poster", null, typeof(PosterToCamera));
 		GameObject chart = Mesh("Chart", null, typeof(ChartMaterial), typeof(PerCameraVisibility));
 		chart.GetComponent<ChartMaterial>().m_material = chart.GetComponent<Renderer>().material;
 		chart.GetComponent<PerCameraVisibility>().m_visibleTo = new[] { CameraSelect.CameraType.Chart };
@@ -285,6 +288,7 @@ public static class Levels
 		Make("Minutes", clock);
 		Make("Seconds", clock);
 		Text("Time", clock);
+		Sliced("LED", hud, 16, 16).gameObject.AddComponent<LEDController>().m_State = LEDController.LEDState.Flashing;
 	}
 
 	static void BuildPatrol()

@@ -2,10 +2,12 @@
 // frame by frame, taking input as lines on standard input (one frame is stepped after each line):
 //   button NAME down|up     key KEYCODE down|up     axis NAME VALUE     mouse X Y down|up
 //   gui CAPTION (clicks a GUI.Button)     send OBJECT METHOD (a UI click)     type TEXT (the text field)
-//   wait SECONDS     quit
+//   wait SECONDS     screen (prints the level, the text meshes and the last frame's GUI)     quit
+// `--debug` sets the GameSettings object's m_displayDebug: random missions and the Tutorial show the debug overlay.
 using System;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using StatsServerStandIn;
 using UnityEngine;
 
@@ -13,8 +15,20 @@ static class Program
 {
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	static void Main()
+	/// <summary>What the screen shows: the level, each active text mesh's text (colour codes dropped) by its object's name, the last frame's GUI.</summary>
+	static void PrintScreen()
 	{
+		Console.WriteLine("level " + Application.loadedLevelName);
+		foreach (tk2dTextMesh text in UnityEngine.Object.FindObjectsOfType(typeof(tk2dTextMesh)))
+			if (text.text != "")
+				Console.WriteLine("text " + text.name + ": " + Regex.Replace(text.text, "\\^c[0-9A-Fa-f]{4}", ""));
+		foreach (string drawn in Host.GUIDrawn)
+			Console.WriteLine("gui " + drawn);
+	}
+
+	static void Main(string[] args)
+	{
+		Levels.DisplayDebug = Array.IndexOf(args, "--debug") >= 0;
 		string saves = Path.Combine(Path.GetTempPath(), "game-host-saves");
 		Directory.CreateDirectory(saves);
 		string server = new StatsServer().Start(0);
@@ -50,6 +64,7 @@ static class Program
 					break;
 				case "type": GameObject.Find("TextInput").GetComponent<tk2dUITextInput>().Text = rest; break;
 				case "wait": Host.Run(Number(rest)); break;
+				case "screen": PrintScreen(); break;
 				default: Console.WriteLine("unknown command: " + line); break;
 				}
 			}

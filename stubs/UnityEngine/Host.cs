@@ -1,5 +1,6 @@
 // Stand-in for the engine's player loop: the world of objects, the frame loop, level loading, and the
-// Host API through which a host program or a test plays the engine's part (frames, input, levels, assets).
+// Host API through which a host program or a test plays the engine's part (frames, input, levels, assets)
+// and sees what the GUI drew.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,8 @@ namespace UnityEngine
 		public static List<string> Log = new List<string>();
 		/// <summary>Where log lines are also written; null = silent.</summary>
 		public static TextWriter LogOut = Console.Out;
+		/// <summary>The GUI labels and buttons the last frame drew, in order: "label TEXT" or "button CAPTION".</summary>
+		public static List<string> GUIDrawn = new List<string>();
 		public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
 
 		internal static List<GameObject> s_objects = new List<GameObject>();
@@ -52,6 +55,7 @@ namespace UnityEngine
 			s_resources.Clear();
 			s_clicks.Clear();
 			s_pendingClicks.Clear();
+			GUIDrawn.Clear();
 			s_pendingLevel = null;
 			s_heldAwake = null;
 			s_inFrame = false;
@@ -115,6 +119,7 @@ namespace UnityEngine
 			Broadcast("Update");
 			RunCoroutines();
 			Broadcast("LateUpdate");
+			GUIDrawn.Clear();
 			Broadcast("OnGUI");
 			Broadcast("OnRenderObject");
 			ProcessDestroys();
