@@ -346,6 +346,8 @@ public static class Levels
 		LODSwitcher lod = ship.GetComponent<LODSwitcher>();
 		lod.m_LODs = new[] { Mesh("LOD0", roll), Mesh("LOD1", roll) };
 		lod.m_switchDistances = new[] { 100000, 20 };
+		lod.m_LODs[0].SetActive(false);	// saved on the lowest-detail model
+		lod.m_activeLOD = 1;
 		ScaleParticles wake = Make("Wake", ship.transform, typeof(ParticleSystem), typeof(ScaleParticles)).GetComponent<ScaleParticles>();
 		wake.GetComponent<ParticleSystem>().emissionRate = 10f;
 		wake.m_scaleBySpeed = wake.m_scaleEmissionRate = true;

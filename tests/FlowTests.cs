@@ -198,10 +198,8 @@ public class FlowTests : World
 	public void SceneHelpers_RockAndSwitchShipModels_ScaleWakes_TintTheSub_FaceTheCamera_FlashLEDs()
 	{
 		Start("Challenge1");
-		PosterToCamera poster = new GameObject("Poster").AddComponent<PosterToCamera>();
-		LEDController led = new GameObject("LED").AddComponent<tk2dSlicedSprite>().gameObject.AddComponent<LEDController>();
-		led.m_color = LEDController.LEDColor.Red;
-		led.m_State = LEDController.LEDState.Flashing;
+		PosterToCamera poster = Object.FindObjectOfType<PosterToCamera>();
+		LEDController led = Object.FindObjectOfType<LEDController>();
 		// thresholds that put a ship seen at convoy range on its far model
 		foreach (ShipInfo s in Convoy.Instance.m_convoyShips)
 			s.GetComponent<LODSwitcher>().m_switchDistances = new[] { 100000, 1000 };
@@ -214,7 +212,7 @@ public class FlowTests : World
 		Transform roll = ship.transform.FindChild("RollBone");
 		Vector3 rocking = roll.localEulerAngles;
 		Assert.Equal(new[] { false, true }, ship.GetComponent<LODSwitcher>().m_LODs.Select(lod => lod.activeSelf));
-		Assert.All(Convoy.Instance.m_convoyShips.First(s => !s.Visible).GetComponent<LODSwitcher>().m_LODs, lod => Assert.True(lod.activeSelf));
+		Assert.Equal(new[] { false, true }, Convoy.Instance.m_convoyShips.First(s => !s.Visible).GetComponent<LODSwitcher>().m_LODs.Select(lod => lod.activeSelf));
 		float rate = ship.transform.FindChild("Wake").particleSystem.emissionRate;
 		Assert.Equal(10f * ship.Speed / ship.maxSpeed, rate, 3);
 		Assert.True(SubMovement.Instance.transform.FindChild("Hull").renderer.material.color.r < 1f);
@@ -222,7 +220,7 @@ public class FlowTests : World
 		tk2dSlicedSprite light = led.GetComponent<tk2dSlicedSprite>();
 		string sprite = light.CurrentSprite.name;
 		Host.Run(0.5f);
-		Assert.Equal(sprite == "LEDRedOn" ? "LEDRedOff" : "LEDRedOn", light.CurrentSprite.name);
+		Assert.Equal(sprite == "LEDGreenOn" ? "LEDGreenOff" : "LEDGreenOn", light.CurrentSprite.name);
 		Renderer chart = GameObject.Find("Chart").GetComponent<Renderer>();
 		Assert.False(chart.enabled);
 
