@@ -376,8 +376,7 @@ public class MenuTests : World
 		Click("Play");
 		Click("High Scores");
 		Assert.True(Highscores.IsOpen);
-		List<string[]> rows = (List<string[]>)typeof(Highscores).GetField("m_rows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Highscores.Instance);
-		Assert.Equal(5000.ToString("N0"), Assert.Single(rows)[2]);
+		Assert.Contains("label " + 5000.ToString("N0"), Host.GUIDrawn);
 		Key(KeyCode.Escape);
 		Assert.False(Highscores.IsOpen);
 		Assert.Equal(PlayItems, Items());
