@@ -239,8 +239,9 @@ public class ConvoyDestroyer : MonoBehaviour
 		}
 
 		// a live decoy in range answers in the sub's place
-		bool decoy = SubWeapons.Instance.DecoyAnswers(transform.position, m_sonarRange);
-		Vector3 contact = decoy ? SubWeapons.Instance.m_decoyPosition : SubMovement.Position;
+		SubWeapons weapons = SubWeapons.Instance;
+		bool decoy = weapons.DecoyLive() && FlatDistance(weapons.m_decoyPosition) <= m_sonarRange;
+		Vector3 contact = decoy ? weapons.m_decoyPosition : SubMovement.Position;
 		float distance = FlatDistance(contact);
 		if(distance > m_sonarRange || Time.timeSinceLevelLoad - DepthCharge.s_lastNoiseTime < m_noiseDeafTime)
 		{

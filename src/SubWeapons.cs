@@ -225,13 +225,11 @@ public class SubWeapons : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether a live decoy lies within range of a ping sent from the given point.
+	/// Whether the last decoy still makes its noise.
 	/// </summary>
-	public bool DecoyAnswers(Vector3 from, float range)
+	public bool DecoyLive()
 	{
-		Vector3 d = m_decoyPosition - from;
-		d.y = 0f;
-		return Time.timeSinceLevelLoad < m_decoyEndTime && d.magnitude <= range;
+		return Time.timeSinceLevelLoad < m_decoyEndTime;
 	}
 
 	/// <summary>
