@@ -447,9 +447,9 @@ public class InputHandler : MonoBehaviour {
         }
 
         foreach(ButtonInput bi in m_buttons) {
-            // ButtonInput is a MonoBehaviour created with new, so this Unity null check may skip
-            // entries.
-            if(bi) {
+            // ButtonInput is a MonoBehaviour created with new, which the engine's null check counts
+            // as destroyed, so the plain reference is tested.
+            if((object)bi != null) {
                 bi.Update();
             }
         }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's base Object: names, null once destroyed, Instantiate (cloning by reflection),
-// Destroy at the end of the frame, DontDestroyOnLoad and finding live components.
+// Destroy at the end of the frame, DontDestroyOnLoad and finding live components. A component made with
+// new rather than AddComponent has no object in the level and, as in the engine, counts as null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
 
-		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
+		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed || (o is Component && ((Component)o).m_gameObject == null); }
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = IsNull(a), bn = IsNull(b);
