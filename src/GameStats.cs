@@ -561,7 +561,6 @@ public class GameStats : MonoBehaviour
         post_url = post_url + "&game_type=" + (int)GameSettings.Instance.m_gameType;
         post_url = post_url + "&difficulty=" + (int)GameSettings.Difficulty;
         post_url = post_url + "&end_state=" + (GameSettings.PatrolMode() ? (int)Patrol.Instance.m_endState : (int)GameSettings.Instance.m_endState);
-        post_url = post_url + "&end_state=" + (int)Patrol.Instance.m_endState;
         post_url = post_url + "&resupplies=" + resupplies;
 
         // Post the URL to the site and create a download object to get the result.
@@ -570,6 +569,7 @@ public class GameStats : MonoBehaviour
         if (hs_post.error != null)
         {
             print("There was an error posting the game: " + hs_post.error);
+            m_gameID = 0;
         }
         else
         {

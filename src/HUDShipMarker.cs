@@ -17,7 +17,7 @@ public class HUDShipMarker : MonoBehaviour
     ShipInfo m_shipInfo;
     ConvoyDestroyer m_destroyer;
 
-    bool m_active = false;
+    bool m_active = true;	// the mesh starts shown, so Start's Hide takes it down
 
     Transform m_followPoint;
 

@@ -438,6 +438,7 @@ public class MenuTests : World
 
 		Assert.Equal(games + 1, Server.Games.Count);
 		Assert.Equal("1", Server.Games[games]["game_type"]);
+		Assert.Equal(((int)Patrol.Instance.m_endState).ToString(), Server.Games[games]["end_state"]);
 		StatsServer.Entry entry = Server.Boards["2/1/0"][1];
 		Assert.Equal(new object[] { "Bo", 500, games + 1 }, new object[] { entry.Name, entry.Score, entry.GameID });
 		Assert.Equal(2, GameStats.Instance.m_rank);

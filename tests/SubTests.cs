@@ -277,6 +277,7 @@ public class SubTests : World
 		Patrol.m_convoyShipCounts = new Vector2(1, 1);
 		Host.LoadLevel("RandomMission");
 		Host.Run(5);	// past the sonar's deaf time at the start
+		Assert.False(GameObject.Find("HUDShipMarker").transform.FindChild("HUDShipMarkerMesh").gameObject.activeSelf);	// no ship in view
 		ConvoyDestroyer escort = Convoy.Instance.m_convoyDestroyers[0];
 		ShipInfo escortInfo = ShipInfo.Get(escort);
 		Transform sub = SubMovement.Instance.transform;
