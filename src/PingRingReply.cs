@@ -42,7 +42,7 @@ public class PingRingReply : MonoBehaviour
 	/// </summary>
 	public void ShowPingBounce(float delayTime, float detectRange, Vector3 sourcePosition)
 	{
-		transform.LookAt(sourcePosition, Vector3.zero);
+		transform.LookAt(sourcePosition, Vector3.up);
 		// Keeps only the yaw so the echo stays level whatever the source height.
 		Vector3 rot = transform.eulerAngles;
 		rot.x = 0.0f;

@@ -91,7 +91,7 @@ public class PitchAndRoll : MonoBehaviour
 		
 	    // Undoes last frame's offset before applying the new one so the rocking never accumulates
 	    // into drift and any other rotation is kept.
-	    transform.Rotate(-m_prevRotAngle);			
+	    transform.rotation *= Quaternion.Inverse(Quaternion.Euler(m_prevRotAngle));
 	    transform.Rotate(newRotAngle);
 	    m_prevRotAngle = newRotAngle;
 	    

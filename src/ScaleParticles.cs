@@ -94,9 +94,10 @@ public class ScaleParticles : MonoBehaviour
 		bool particlesActive = true;
 		float scale = 1.0f;
 		
-		if(m_scaleBySpeed)
+		if(m_scaleBySpeed && shipInfo)
 		{
-			// Needs a ShipInfo when scaling by speed; speeds that round to zero turn emission off.
+			// Without a ShipInfo there is no speed to scale by; speeds that round to zero turn
+			// emission off.
 			scale = shipInfo.Speed/m_maxSpeed;
 			particlesActive = Mathf.Round(shipInfo.Speed) > 0.0f;
 		}

@@ -210,6 +210,7 @@ public class FlowTests : World
 		Assert.NotNull(PoolMgr.Pool);
 		ShipInfo ship = Convoy.Instance.m_convoyShips.First(s => s.Visible);
 		Transform roll = ship.transform.FindChild("RollBone");
+		Object.Instantiate(ship.transform.FindChild("Wake").gameObject);	// a wake with no ship of its own
 		Vector3 rocking = roll.localEulerAngles;
 		Assert.Equal(new[] { false, true }, ship.GetComponent<LODSwitcher>().m_LODs.Select(lod => lod.activeSelf));
 		Assert.Equal(new[] { false, true }, Convoy.Instance.m_convoyShips.First(s => !s.Visible).GetComponent<LODSwitcher>().m_LODs.Select(lod => lod.activeSelf));
@@ -226,7 +227,12 @@ public class FlowTests : World
 
 		Press("Switch View");
 		Host.Run(0.5f);
+		Assert.DoesNotContain(Host.Log, line => line.StartsWith("Exception"));
 		Assert.NotEqual(rocking, roll.localEulerAngles);
+		PitchAndRoll still = roll.GetComponent<PitchAndRoll>();
+		still.m_pitchAmount = still.m_rollAmount = 0;
+		Host.Step();
+		Assert.True(roll.rotation == roll.parent.rotation);	// the rocking undone leaves no drift
 		Assert.True(chart.enabled);
 		Assert.True(poster.transform.forward == -CameraSelect.m_currentCamera.transform.forward);
 	}
