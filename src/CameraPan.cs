@@ -157,9 +157,10 @@ public class CameraPan : MonoBehaviour {
 		{
 			panAmount *= -1f;
 		}
-		// Key panning is not wrapped here, so the angle can leave 0..360 until the next swipe; sin
-		// and cos still give the right direction.
-		m_panAngle += panAmount;
+		// Wrapped here so the angle stays in 0..360 for a swipe's single wrap; the swipe's start
+		// angle moves too, so key panning goes on during a swipe.
+		m_panAngle = Mathf.Repeat(m_panAngle + panAmount, 360f);
+		m_startPanAngle = Mathf.Repeat(m_startPanAngle + panAmount, 360f);
 	}
 	
 	public void UpdatePanAngle ()

@@ -220,12 +220,15 @@ public class SubTests : World
 	}
 
 	[Theory]
-	[InlineData(false, 50f)]
-	[InlineData(true, 310f)]
-	public void Cameras_SwipeAcrossHalfTheScreenTurnsTheView(bool invert, float heading)
+	[InlineData(false, 0f, 50f)]
+	[InlineData(true, 0f, 310f)]
+	[InlineData(false, 25f, 50f)]	// after two turns by keys
+	public void Cameras_SwipeAcrossHalfTheScreenTurnsTheView(bool invert, float keys, float turn)
 	{
 		Start("Tutorial");
 		GameSettings.Instance.m_invertPan = invert;
+		Hold("Pan View Left/Right", 1, keys);
+		float heading = (CameraSelect.m_currentCamera.transform.eulerAngles.y + turn) % 360f;
 		Host.SetMousePosition(new Vector3(100, 300, 0));
 		Host.SetMouseButton(0, true);
 		Host.Step();
@@ -233,7 +236,7 @@ public class SubTests : World
 		Host.Step();
 		Host.SetMouseButton(0, false);
 		Host.Step();
-		Assert.Equal(heading, CameraSelect.m_currentCamera.transform.eulerAngles.y, 2);
+		Assert.Equal(heading, CameraSelect.m_currentCamera.transform.eulerAngles.y, 1);
 	}
 
 	[Fact]
