@@ -23,6 +23,11 @@ public class LEDController : MonoBehaviour
 	{
 		SetState( m_State );	
 		SetColor( m_color );
+		// SetLED skips an unchanged state, so the starting sprite is set here.
+		if (m_sprite && m_State != LEDState.Flashing)
+		{
+			SetSprite();
+		}
 		if(m_flashTime == 0)
 		{
 			m_flashTime = 0.5f;

@@ -200,6 +200,8 @@ public class FlowTests : World
 		Start("Challenge1");
 		PosterToCamera poster = Object.FindObjectOfType<PosterToCamera>();
 		LEDController led = Object.FindObjectOfType<LEDController>();
+		LEDController steady = new GameObject("SteadyLED").AddComponent<tk2dSlicedSprite>().gameObject.AddComponent<LEDController>();
+		steady.m_State = LEDController.LEDState.On;
 		// thresholds that put a ship seen at convoy range on its far model
 		foreach (ShipInfo s in Convoy.Instance.m_convoyShips)
 			s.GetComponent<LODSwitcher>().m_switchDistances = new[] { 100000, 1000 };
@@ -222,6 +224,7 @@ public class FlowTests : World
 		string sprite = light.CurrentSprite.name;
 		Host.Run(0.5f);
 		Assert.Equal(sprite == "LEDGreenOn" ? "LEDGreenOff" : "LEDGreenOn", light.CurrentSprite.name);
+		Assert.Equal("LEDGreenOn", steady.GetComponent<tk2dSlicedSprite>().CurrentSprite.name);
 		Renderer chart = GameObject.Find("Chart").GetComponent<Renderer>();
 		Assert.False(chart.enabled);
 
