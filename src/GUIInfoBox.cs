@@ -70,11 +70,21 @@ public class GUIInfoBox : GUIItem
 	public void SetSize(Vector2 size)
 	{
 		m_BG.dimensions = size;
+		// SetVSize grows the background and moves the OK button from these start values.
+		m_BGStartHeight = size.y;
 		m_textMesh.wordWrapWidth = (int)size.x-20;
 		
 		// position OK button
 		int y = -(int)size.y/2+50;
 		m_OKButton.SetLocalY(y);
+		m_anchorBottomStartYPos[m_anchorBottom.IndexOf(m_OKButton)] = y;
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		// SetSize and SetVSize size m_BG; the background shown without the OK button follows it.
+		m_BGNoButton.dimensions = m_BG.dimensions;
 	}
 	public void Show(string text, Vector2 size, int xOffset, float textSize, bool showOKButton, string spriteName, bool TypeText)
 	{

@@ -71,7 +71,7 @@ public class GUIItem : MonoBehaviour
 	internal List<Transform> m_anchorTop = new List<Transform>();
 	internal List<Transform> m_anchorBottom = new List<Transform>();
 	List<float> m_anchorTopStartYPos;
-	List<float> m_anchorBottomStartYPos;
+	internal List<float> m_anchorBottomStartYPos;
 
 	GameObject m_typingSoundObj;
 	List<int> m_colorIndexes;

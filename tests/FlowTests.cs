@@ -260,6 +260,11 @@ public class FlowTests : World
 		Assert.False(GUIInfoBox.IsOpen);
 		Host.Run(0.5f);
 		Assert.True(box == null);
+
+		box = GUIInfoBox.Instance;
+		box.Show("Saving High Score...\nPlease wait", false);	// no OK button: its own background is shown
+		Host.Run(3);
+		Assert.Equal(box.transform.FindChild("BG").GetComponent<tk2dSlicedSprite>().dimensions, box.transform.FindChild("BGNoButton").GetComponent<tk2dSlicedSprite>().dimensions);
 	}
 
 	[Fact]
