@@ -93,14 +93,15 @@ public class PeriscopeDetection : MonoBehaviour
 			
 			if((int)GameSettings.Difficulty < 3)
 			{
+				string spotter = m_shipInfoScript ? m_shipInfoScript.GetDisplayName() : "an unidentified ship";
 				// Above -4 the sub counts as surfaced rather than showing only a periscope.
 				if(SubMovement.Instance.transform.position.y > -4.0f)
 				{
-					Notifications.WarnPlayer("Submarine seen!","Your sub was spotted on the surface by " + m_shipInfoScript.GetDisplayName());
+					Notifications.WarnPlayer("Submarine seen!","Your sub was spotted on the surface by " + spotter);
 				}
 				else
 				{
-					Notifications.WarnPlayer("Periscope seen!","Your periscope was spotted by " + m_shipInfoScript.GetDisplayName());
+					Notifications.WarnPlayer("Periscope seen!","Your periscope was spotted by " + spotter);
 				}
 				
 			}

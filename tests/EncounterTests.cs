@@ -115,6 +115,12 @@ public class EncounterTests : World
 		PingRingReply reply = Object.FindObjectOfType<PingRingReply>();
 		Assert.Equal(shown, ring != null && Vector3.Distance(ring.transform.position, escort.transform.position) < 20f);
 		Assert.Equal(shown, reply != null && Vector3.Distance(reply.transform.position, Sub.position) < 1f);
+		PeriscopeDetection lookout = new GameObject("Lookout").AddComponent<PeriscopeDetection>();	// on no ship
+		lookout.m_detectPeriscopeMaxDist = 1200f;
+		lookout.m_detectPeriscopeTimeAtMax = 20f;
+		lookout.transform.position = Sub.position + new Vector3(100, 12, 0);
+		Host.Run(3f);
+		Assert.Equal(shown, Host.Log.Any(l => l == "Warning: Periscope seen! Your periscope was spotted by an unidentified ship"));
 	}
 
 	// ---- the rules they rest on ----
