@@ -28,9 +28,9 @@ public class Clock : MonoBehaviour {
 		if(m_lastClockUpdate > 0f) return;
 		m_lastClockUpdate = m_clockUpdateInterval;
 		
-		Vector3 vTime = secondsToTimeSegments(time);
-		
 		time = Mathf.RoundToInt(time);
+		
+		Vector3 vTime = secondsToTimeSegments(time);
 
 		Vector3 rotation = new Vector3(0f, 180f, 0f);
 		// 6 degrees per unit, so 60 seconds or minutes make one full turn.

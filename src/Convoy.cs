@@ -572,7 +572,7 @@ public class Convoy : MonoBehaviour
 			// The candidate list includes this slot itself, so x is always moved by at least
 			// m_minXEscortSpacing unless all 20 tries fail.
 			pos.x = GetEmptyXPos(pos, escortPositions, m_minXEscortSpacing);
-			ShipInfo escortInfo = AddShip(ShipInfo.RoleType.Escort, pos, 0);
+			ShipInfo escortInfo = AddShip(ShipInfo.RoleType.Escort, pos, 0, maxLevel);
 		}
 		
 		// Ships were placed in local offsets before the root was moved and rotated, so the whole

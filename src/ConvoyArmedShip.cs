@@ -24,7 +24,7 @@ public class ConvoyArmedShip : MonoBehaviour
 		m_shellLastFiredTime = 0f;
 		m_shellsFiredSinceAttackStart = 0;
 		
-		m_lastSpottedTime = 0f;
+		m_lastSpottedTime = -60f;	// never spotted: outside the 60-second alert window
 	}
 	
 	private void Update()

@@ -280,7 +280,7 @@ public class GUIShipInfo : MonoBehaviour
 
 	                barColour = Color.red;
 	            }
-	            else if (SubWeapons.Instance.m_targetObject.GetComponent<ShipInfo>().Range < Torpedo.m_armingDistance)
+	            else if (m_ShipInfo && m_ShipInfo.Range < Torpedo.m_armingDistance)
 	            {
 	                displayString = "Inside Arming Range";
 

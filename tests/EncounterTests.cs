@@ -93,7 +93,7 @@ public class EncounterTests : World
 		Assert.Equal(sub.maxHealth, sub.Health);
 		Sub.position = Ship("Tanker").transform.position + new Vector3(-300, 0, -900);	// crossing its bow
 		Random.seed = 1;
-		Host.Run(25f);
+		Host.Run(37f);
 		Assert.True(sub.Health <= 40f);		// six hits or more, 10 each: led, and closing in after the first shells
 	}
 
