@@ -23,8 +23,8 @@ public class UnderwaterLighting : MonoBehaviour {
 
             // The waterline is y = 0, and objects at or above it keep the white set above.
             if (obj.transform.position.y < 0.0f) {
-                // Depth is the distance below y = 0 as a fraction of m_maxDepth; y = -25 gives
-                // 0.5, so the colour is (0.55, 0.55, 0.575).
+                // Depth is the distance below y = 0 as a fraction of m_maxDepth, at most 1; y = -25
+                // gives 0.5, so the colour is (0.55, 0.55, 0.575).
                 float factor = Mathf.Clamp01(Mathf.Abs(obj.transform.position.y) / m_maxDepth);
                 color = m_minDepthColor - (m_minDepthColor - m_maxDepthColor) * factor;
             }
