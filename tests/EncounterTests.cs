@@ -39,7 +39,7 @@ public class EncounterTests : World
 		Host.Step();
 	}
 
-	// ---- one test a job ----
+	// ---- a convoy, its cargo ships, armed ships and escorts ----
 
 	[Fact]
 	public void PatrolEncounter_BuildsReportedConvoy_EscortsOutsideTransportGrid_CountedInStats()
@@ -123,7 +123,7 @@ public class EncounterTests : World
 		Assert.Equal(shown, Host.Log.Any(l => l == "Warning: Periscope seen! Your periscope was spotted by an unidentified ship"));
 	}
 
-	// ---- the rules they rest on ----
+	// ---- their rules ----
 
 	[Theory]
 	[InlineData(Difficulty.Medium, 2, 9f)]

@@ -26,7 +26,7 @@ public class FlowTests : World
 		return popup.transform.FindChild("TextMesh").GetComponent<tk2dTextMesh>().text;
 	}
 
-	// ---- 10. Mission end, pause, time scale ----
+	// ---- Mission end, pause, time scale ----
 
 	[Fact]
 	public void SinkingTheConvoy_ShowsTheScores_UnlocksTheNextDifficulty_AndLoadsTheMenu()
@@ -145,7 +145,7 @@ public class FlowTests : World
 		Assert.Equal("Wrapper", Application.loadedLevelName);
 	}
 
-	// ---- 11. Debug overlay ----
+	// ---- Debug overlay ----
 
 	[Fact]
 	public void DebugOverlay_ReadsTheFrameTime_AndItsButtonsDamageTheSubToggleGodModeAndParticles()
@@ -192,7 +192,7 @@ public class FlowTests : World
 		Assert.False(GameSettings.Instance.m_godMode);
 	}
 
-	// ---- 12. Scene helpers ----
+	// ---- Scene helpers ----
 
 	[Fact]
 	public void SceneHelpers_RockAndSwitchShipModels_ScaleWakes_TintTheSub_FaceTheCamera_FlashLEDs()
@@ -240,7 +240,7 @@ public class FlowTests : World
 		Assert.True(poster.transform.forward == -CameraSelect.m_currentCamera.transform.forward);
 	}
 
-	// ---- 13. Popups ----
+	// ---- Popups ----
 
 	[Fact]
 	public void InfoBox_TypesItsText_ThenWaitsForOK()
@@ -289,7 +289,7 @@ public class FlowTests : World
 		Assert.True(bar == null);
 	}
 
-	// ---- 14. Keys and buttons ----
+	// ---- Keys and buttons ----
 
 	[Fact]
 	public void F1_ShowsTheControlsWhilePaused_AndReturnClosesThemAndResumes()

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 19: the patrol map ("Patrol" level) and the encounters it leads into.
+/// The patrol map ("Patrol" level) and the encounters it leads into.
 /// </summary>
 public class PatrolTests : World
 {

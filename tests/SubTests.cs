@@ -3,7 +3,7 @@ using Xunit;
 using Cam = CameraSelect.CameraType;
 
 /// <summary>
-/// The player's sub in an encounter: movement, weapons, cameras, the chart and damage (jobs 5-9).
+/// The player's sub in an encounter: movement, weapons, cameras, the chart and damage.
 /// </summary>
 public class SubTests : World
 {
