@@ -385,7 +385,7 @@ public class Convoy : MonoBehaviour
 		int maxEscorts = transportCount+Mathf.Clamp((int)GameSettings.Difficulty, 0, 2); // max
 		if(GameSettings.PatrolMode())
 		{
-			if((int)GameSettings.Difficulty < 2)
+			if(GameSettings.Difficulty < GameSettings.e_Difficulty.Hard)
 			{
 				if(transportCount < 3)
 				{
@@ -439,7 +439,7 @@ public class Convoy : MonoBehaviour
 
 		// Square grid big enough to hold every transport: 5 transports gives ceil(sqrt 5) = 3, so
 		// a 3x3 grid with 9 slots, of which the first 5 are used.
-		int testTransports = (int)Mathf.Ceil(Mathf.Sqrt(drawnTransports)); // how many ships will be in 1 row?
+		int transportsPerRow = (int)Mathf.Ceil(Mathf.Sqrt(drawnTransports)); // how many ships will be in 1 row?
 
 		Vector2 min; // determine exact size convoy based on ship count
 		Vector2 max;
@@ -449,9 +449,9 @@ public class Convoy : MonoBehaviour
 		max = new Vector2();
 
 		List<Vector2> transportPositions = new List<Vector2>();
-		for(int col = 1; col <= testTransports; col++)
+		for(int col = 1; col <= transportsPerRow; col++)
 		{
-			for(int row = 1; row <= testTransports; row++)
+			for(int row = 1; row <= transportsPerRow; row++)
 			{
 				Vector2 pos = new Vector2(m_shipSpacing.x * (col-1), -m_shipSpacing.y * (row-1));
 				// Compared against transports already placed, so columns get jittered apart by at
@@ -524,36 +524,36 @@ public class Convoy : MonoBehaviour
 		}
 
         List<Vector2> escortPositions = new List<Vector2>();
-		int escortDistance = 400; // ship space x+y (600) divided by 1.5;		
+		int escortDistance = 400; // ship spacing x (600) divided by 1.5;		
 		// Escort column length is the z extent of the transports; a short convoy gives zero or
 		// negative maxColumns, and then only the four corners plus the drawnEscorts overflow are
 		// used.
 		float escortColumnWidth = max.y-min.y;
-		int maxColumns = (int)Mathf.FloorToInt(escortColumnWidth/escortDistance);
+		int maxColumns = Mathf.FloorToInt(escortColumnWidth/escortDistance);
 		maxColumns -= 1; // make sure columns are smaller than transports
 		int maxColumnCount = maxColumns*2; // left, right for 1 to maxColumns num
 
 		if(drawnEscorts > maxColumnCount)
 		{
-			// At least drawnEscorts side slots are generated; combined with the 4 corner inserts,
-			// escortPositions always has enough entries for the loop below.
+			// The side slots and the 4 corner inserts together make at least drawnEscorts entries, so
+			// escortPositions always has enough for the loop below.
 			maxColumnCount = drawnEscorts; // handle > 4 destroyers so that we don't index out of range
 		}
 
-		float minZ = max.y; // start at top of intended position
+		float slotZ = max.y; // start at top of intended position
 		float columnXRight = max.x+escortDistance; // empty right-most column
 		float columnXLeft = min.x-escortDistance; // empty left-most column
 		
-		// create first 4 positions at empty corners
+		// side slots, right and left; the 4 corners are inserted below
 		for(int i = 5; i <= maxColumnCount; i++)
 		{
-			escortPositions.Add(new Vector2(columnXRight, minZ)); // right
-			escortPositions.Add(new Vector2(columnXLeft, minZ)); // left
+			escortPositions.Add(new Vector2(columnXRight, slotZ)); // right
+			escortPositions.Add(new Vector2(columnXLeft, slotZ)); // left
 			
-			minZ -= escortDistance; // keep re-using x to collect random z positions
-			if(minZ <= min.y) // if we run out of space	
+			slotZ -= escortDistance; // keep re-using x to collect random z positions
+			if(slotZ <= min.y) // if we run out of space	
 			{
-				minZ = max.y; // empty z positions are at the bottom of the ships				
+				slotZ = max.y; // start again at the top				
 				columnXRight += escortDistance; // add two more columns (empty left and right)
 				columnXLeft -= escortDistance; // add two more columns (empty left and right)
 			}
@@ -572,7 +572,7 @@ public class Convoy : MonoBehaviour
 			// The candidate list includes this slot itself, so x is always moved by at least
 			// m_minXEscortSpacing unless all 20 tries fail.
 			pos.x = GetEmptyXPos(pos, escortPositions, m_minXEscortSpacing);
-			ShipInfo escortInfo = AddShip(ShipInfo.RoleType.Escort, pos, 0, maxLevel);
+			AddShip(ShipInfo.RoleType.Escort, pos, 0, maxLevel);
 		}
 		
 		// Ships were placed in local offsets before the root was moved and rotated, so the whole
@@ -638,7 +638,7 @@ public class Convoy : MonoBehaviour
 		int randMax = 2500;
 		if(GameSettings.PatrolMode())
 		{
-			if((int)GameSettings.Difficulty < 2)
+			if(GameSettings.Difficulty < GameSettings.e_Difficulty.Hard)
 			{
 				if(Patrol.Instance.m_encounterCount <= 2)
 				{
@@ -667,11 +667,11 @@ public class Convoy : MonoBehaviour
 		
 		Vector3 shipPosition = new Vector3(randX, 0, randZ);
 		
-		// compute heading to convoy
-		float headingToSolution = Quaternion.LookRotation(Vector3.zero - shipPosition).eulerAngles.y;
-		if(headingToSolution > 360f)
+		// compute heading from the start point toward the origin
+		float heading = Quaternion.LookRotation(Vector3.zero - shipPosition).eulerAngles.y;
+		if(heading > 360f)
 		{
-			headingToSolution = headingToSolution - 360f;
+			heading = heading - 360f;
 		}
 		
 		int maxOffset = 60;
@@ -689,8 +689,8 @@ public class Convoy : MonoBehaviour
 			maxOffset = 180;
 		}
 		
-		// Game type 0 overrides the difficulty-based offset.
-		if((int)GameSettings.Instance.m_gameType == 0 ) // Assault mode
+		// Random missions override the difficulty-based offset.
+		if(GameSettings.Instance.m_gameType == GameSettings.e_GameType.RandomMission)
 		{
 			maxOffset = 90;
 		}
@@ -702,9 +702,9 @@ public class Convoy : MonoBehaviour
 		}
 		
 		// get heading from start point with random offset
-		headingToSolution += offset;
+		heading += offset;
 		
-		Create(shipPosition, headingToSolution, shipCounts);
+		Create(shipPosition, heading, shipCounts);
 	}
 
 	public float GetSpeed()
@@ -1054,8 +1054,7 @@ public class Convoy : MonoBehaviour
 	public ShipInfo FindNearestShip(Vector3 position, ShipInfo.RoleType role)
 	{
 		ShipInfo closestShip = null;
-		// Despite the name, this holds plain distance, and the comparison is on magnitude.
-		float closestDistSqr = 0f;
+		float closestDist = 0f;
 		
 		foreach(ShipInfo ship in m_convoyShips)
 		{
@@ -1065,10 +1064,10 @@ public class Convoy : MonoBehaviour
 			}
 			
 			Vector3 dist = ship.transform.position - position;
-			if(closestShip == null || dist.magnitude < closestDistSqr)
+			if(closestShip == null || dist.magnitude < closestDist)
 			{
 				closestShip = ship;
-				closestDistSqr = dist.magnitude;
+				closestDist = dist.magnitude;
 			}
 		}
 		

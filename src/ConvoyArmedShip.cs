@@ -69,7 +69,7 @@ public class ConvoyArmedShip : MonoBehaviour
 		// Within 60 seconds of a sighting, the ship fires out to the +500 range even when the sub
 		// is beyond attackDistance.
 		bool isAlertShip = ((Time.timeSinceLevelLoad - m_lastSpottedTime) < 60);		// convoy ship sighted sub recently?
-		if(distance > attackDistance && !isAlertShip)	// outside sonar range
+		if(distance > attackDistance && !isAlertShip)	// outside attack range
 		{
 			return; // no shells for you
 		}

@@ -74,24 +74,24 @@ public class PeriscopeDetection : MonoBehaviour
 		float speedPercent = Mathf.Clamp01(Mathf.Abs(SubMovement.m_speedValue));
 		// Blends from 1 when the sub is still to the multiplier at full speed; with a multiplier
 		// of 3 at half speed the timer runs 2x fast.
-		float multiply = 1.0f + (m_detectPeriscopeSubSpeedMultiplier - 1.0f) * speedPercent;
-		m_detectPeriscopeCurrentTime += Time.deltaTime * multiply;
+		float speedFactor = 1.0f + (m_detectPeriscopeSubSpeedMultiplier - 1.0f) * speedPercent;
+		m_detectPeriscopeCurrentTime += Time.deltaTime * speedFactor;
 		
 		// Closer ships spot faster: at half the max distance with 10s at max, 5s is needed; never
 		// under 2s.
-		float thisTime = m_detectPeriscopeTimeAtMax * (distVector.magnitude/m_detectPeriscopeMaxDist);
-		thisTime = Mathf.Clamp(thisTime,2.0f,m_detectPeriscopeTimeAtMax);
+		float timeToDetect = m_detectPeriscopeTimeAtMax * (distVector.magnitude/m_detectPeriscopeMaxDist);
+		timeToDetect = Mathf.Clamp(timeToDetect,2.0f,m_detectPeriscopeTimeAtMax);
 		
-		if ((int)GameSettings.Difficulty == 0)
+		if (GameSettings.Difficulty == GameSettings.e_Difficulty.Easy)
 		{
-			thisTime *= 1.5f;
+			timeToDetect *= 1.5f;
 		}
 	
-		if (m_detectPeriscopeCurrentTime >= thisTime && !GameSettings.Instance.m_ignoreSub)
+		if (m_detectPeriscopeCurrentTime >= timeToDetect && !GameSettings.Instance.m_ignoreSub)
 		{
 			Convoy.Instance.AlertEscorts(SubMovement.Instance.transform.position);
 			
-			if((int)GameSettings.Difficulty < 3)
+			if(GameSettings.Difficulty < GameSettings.e_Difficulty.Sim)
 			{
 				string spotter = m_shipInfoScript ? m_shipInfoScript.GetDisplayName() : "an unidentified ship";
 				// Above -4 the sub counts as surfaced rather than showing only a periscope.
