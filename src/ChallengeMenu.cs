@@ -24,7 +24,7 @@ public class ChallengeMenu : MonoBehaviour {
 
 	private float m_xDebounce = 0;
 
-	private GameObject m_difficulty;
+	private GameObject m_difficultyMenu;
 	private static ChallengeMenu instance;
 	
 	/// <summary>
@@ -34,10 +34,10 @@ public class ChallengeMenu : MonoBehaviour {
 	public static ChallengeMenu Instance { get {
 		if(instance == null)
 		{
-			GameObject resultsObj = GameObject.Find("ChallengeMenu");
-			if(resultsObj)
+			GameObject obj = GameObject.Find("ChallengeMenu");
+			if(obj)
 			{
-				instance = resultsObj.GetComponent<ChallengeMenu>();
+				instance = obj.GetComponent<ChallengeMenu>();
 			}
 		}
 		return instance; } }
@@ -55,8 +55,8 @@ public class ChallengeMenu : MonoBehaviour {
 		m_nextButton = transform.FindChild("UI/Buttons/NextButton").gameObject;
 		m_backButton = transform.FindChild("UI/Buttons/BackButton").gameObject;
 
-		m_difficulty = transform.FindChild("UI/Difficulty").gameObject;
-		m_difficulty.SetActive(false);
+		m_difficultyMenu = transform.FindChild("UI/Difficulty").gameObject;
+		m_difficultyMenu.SetActive(false);
 		
 		m_uiObject.SetActive(false);
 	}
@@ -128,7 +128,7 @@ public class ChallengeMenu : MonoBehaviour {
 	{
 		get {
 			if(instance == null) { return false; }
-			return instance.m_difficulty.activeSelf;
+			return instance.m_difficultyMenu.activeSelf;
 		}
 	}
 	public static void Show()
@@ -189,7 +189,7 @@ public class ChallengeMenu : MonoBehaviour {
 
 	public void ShowDifficulty()
 	{
-		m_difficulty.SetActive(true);
+		m_difficultyMenu.SetActive(true);
 	}
 
 	private void SetDifficultyMenu()
@@ -203,10 +203,10 @@ public class ChallengeMenu : MonoBehaviour {
 			bool unlocked = progress >= i;
 			
 			// Child objects are named by the difficulty's number, 0 up to Sim.
-			m_difficulty.transform.FindChild("Buttons/"
+			m_difficultyMenu.transform.FindChild("Buttons/"
 			+ i.ToString()).gameObject.SetActive(unlocked);
 
-			GameObject timeText = m_difficulty.transform.FindChild("BestTimes/"
+			GameObject timeText = m_difficultyMenu.transform.FindChild("BestTimes/"
 			                                                     + i.ToString()).gameObject;
 			timeText.SetActive(unlocked);
 			if(unlocked)
@@ -220,7 +220,7 @@ public class ChallengeMenu : MonoBehaviour {
 	
 	public void CancelPlay()
 	{
-		m_difficulty.SetActive(false);
+		m_difficultyMenu.SetActive(false);
 	}
 	
 	void LaunchChallengeMission(GameSettings.e_Difficulty difficulty)

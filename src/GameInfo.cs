@@ -61,9 +61,7 @@ public class GameInfo : MonoBehaviour
 	{
 		get
 		{
-			var productName = GameInfo.Instance.productName;
-
-			return productName;
+			return GameInfo.Instance.productName;
 		}
 	}
 

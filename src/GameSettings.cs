@@ -367,7 +367,7 @@ public class GameSettings : MonoBehaviour {
 				Patrol.DeleteSave();
 				endString += " Patrol results:";
 				
-				//set seelected ship list back on patrol
+				// the score card is rebuilt from the whole patrol, then this encounter's sunk ships are added back
 				List<ScoreCard.ScoreShip> encounterShipsSunk = new List<ScoreCard.ScoreShip>();
 				encounterShipsSunk.AddRange(ScoreCard.Instance.m_shipsSunk);
 				
@@ -381,7 +381,7 @@ public class GameSettings : MonoBehaviour {
 				
 				yield return StartCoroutine(GameStats.Instance.DisplayStats());
 				
-				if ((int)Difficulty < (int)e_Difficulty.Custom) {
+				if (Difficulty < e_Difficulty.Custom) {
 					
 					yield return StartCoroutine(Highscores.Instance.GetMinLeaderboardScore(Difficulty, m_gameType, GetGameIndex()));
 					if (ScoreCard.GetTotalScore() > Highscores.Instance.m_minHighScore) {
@@ -654,10 +654,10 @@ public class GameSettings : MonoBehaviour {
 				return;
 			}
 			
-			int mgOld = ES2.Load<int>(GetGameTypeUnlockSaveString(e_GameType.Patrol));
+			int oldProgress = ES2.Load<int>(GetGameTypeUnlockSaveString(e_GameType.Patrol));
 			
-			ES2.Save(mgOld, GetGameTypeUnlockSaveString(e_GameType.RandomMission));
-			Debug.Log("patched single mission progress to " + mgOld);
+			ES2.Save(oldProgress, GetGameTypeUnlockSaveString(e_GameType.RandomMission));
+			Debug.Log("patched single mission progress to " + oldProgress);
 
 
 		} catch {
@@ -826,7 +826,7 @@ public class GameSettings : MonoBehaviour {
 	public static int AdvanceProgress(e_GameType gameType, int gameIndex) {
 		int progress = GetProgress(gameType, gameIndex);
 		
-		if (progress <= 3) {
+		if (progress < (int)e_Difficulty.Custom) {
 			progress += 1;
 		}
 		Debug.Log("Advancing " + gameType + " (" + gameIndex + ") progress to " + progress);

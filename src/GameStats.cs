@@ -206,8 +206,8 @@ public class GameStats : MonoBehaviour
         using (ES2Reader reader = ES2Reader.Create("gameStatsSave", GameSettings.Instance.m_ES2Settings))
         {
             // Read the string.
-            string tstring = reader.Read<string>();
-            DateTime.TryParse(tstring, out startTime);
+            string startTimeText = reader.Read<string>();
+            DateTime.TryParse(startTimeText, out startTime);
 
             resupplies = reader.Read<int>();
             convoyCount = reader.Read<int>();
@@ -224,7 +224,7 @@ public class GameStats : MonoBehaviour
 
             if (!ES2.Exists(indexString))
             {
-                Debug.LogError("Patrol.Load error: Could not find convoy #" + i);
+                Debug.LogError("GameStats.Load error: Could not find convoy #" + i);
                 continue;
             }
 
@@ -250,10 +250,10 @@ public class GameStats : MonoBehaviour
                 convoy.collisionDamageTaken = reader.Read<int>();
 
                 // Read the string.
-                string tstring = reader.Read<string>();
-                DateTime.TryParse(tstring, out convoy.realStartTime);
-                string tstring2 = reader.Read<string>();
-                DateTime.TryParse(tstring2, out convoy.realEndTime);
+                string startTimeText = reader.Read<string>();
+                DateTime.TryParse(startTimeText, out convoy.realStartTime);
+                string endTimeText = reader.Read<string>();
+                DateTime.TryParse(endTimeText, out convoy.realEndTime);
 
                 convoy.gameStartTime = reader.Read<float>();
                 convoy.gameDuration = reader.Read<float>();
@@ -301,14 +301,14 @@ public class GameStats : MonoBehaviour
     /// Returns an empty string when the divisor is zero. Example: 3 of 8 gives 37.5, rounded to "
     /// (38%)".
     /// </summary>
-    public static string getPercentageString(int val1, int val2)
+    public static string getPercentageString(int part, int total)
     {
-        if (val2 == 0)
+        if (total == 0)
         {
             return string.Empty;
         }
 
-        float ratio = (float)val1 / val2 * 100f;
+        float ratio = (float)part / total * 100f;
 
         return " (" + Mathf.RoundToInt(ratio) + "%)";
     }
@@ -564,22 +564,22 @@ public class GameStats : MonoBehaviour
         post_url = post_url + "&resupplies=" + resupplies;
 
         // Post the URL to the site and create a download object to get the result.
-        WWW hs_post = new WWW(post_url);
-        yield return hs_post; // Wait until the download is done
-        if (hs_post.error != null)
+        WWW game_post = new WWW(post_url);
+        yield return game_post; // Wait until the download is done
+        if (game_post.error != null)
         {
-            print("There was an error posting the game: " + hs_post.error);
+            print("There was an error posting the game: " + game_post.error);
             m_gameID = 0;
         }
         else
         {
             // A non-numeric reply makes TryParse set m_gameID to 0, which then skips the convoy
             // upload and the rank parse.
-            bool res = int.TryParse(hs_post.text, out m_gameID);
+            bool res = int.TryParse(game_post.text, out m_gameID);
 
             if (!res)
             {
-                print("Failed to get gameID: " + hs_post.text);
+                print("Failed to get gameID: " + game_post.text);
             }
             else
             {
