@@ -123,7 +123,7 @@ public class GUIPatrol : MonoBehaviour {
     }
 
     // create convoy spot markers...
-    Transform convoyMarkerParent = new GameObject("Convoy Spotted Markers").transform;
+    new GameObject("Convoy Spotted Markers");
     for (int i = 0; i < Patrol.Instance.m_convoyReports.Count; i++) {
       ConvoySpotMarker.Add(Patrol.Instance.m_convoyReports[i], Patrol.Instance.m_convoyReportTimes[i]);
     }
@@ -156,7 +156,7 @@ public class GUIPatrol : MonoBehaviour {
 
   void Update() {
 
-    // If the patrol has ended, then we're just waiting for the app to close...
+    // If the patrol has ended, then we're just waiting for the level to change...
     if (Patrol.Instance.m_endState == Patrol.PatrolEndState.Complete) {
       return;
     }
@@ -167,8 +167,7 @@ public class GUIPatrol : MonoBehaviour {
 
     // Progress is counted in game minutes; at 60 fps deltaTime is about 0.0167, so each frame adds
     // about 10 minutes (10 game hours per real second).
-    float patrolSpeed = Time.deltaTime * 600f;
-    Patrol.Instance.m_progress += patrolSpeed;
+    Patrol.Instance.m_progress += Time.deltaTime * 600f;
     // Progress is advanced before this check; the flag makes sure OutOfFuel starts only once while
     // Update keeps returning.
     if (Patrol.Instance.m_fuel <= 0f) {
@@ -303,7 +302,7 @@ public class GUIPatrol : MonoBehaviour {
         yield return 0;
       }
 
-      // re-enable the sub, apply the resupply in the PatrolMgr
+      // re-enable the sub, apply the resupply in Patrol
       PatrolSubIcon.StartSub();
       Patrol.Instance.Resupply();
       UpdateAmmoText();
@@ -397,23 +396,23 @@ public class GUIPatrol : MonoBehaviour {
 
   private void SetLighting(TimeSpan span) {
     // Holds hours of the day with minutes as a fraction; 13:30 gives 13.5.
-    float mins = span.Hours + (span.Minutes/60f);
+    float hourOfDay = span.Hours + (span.Minutes/60f);
 
     float duration = (m_daylightHours.y-m_daylightHours.x) + m_daylightFadeDuration;
     // Day spans 5:00 to 18:00 plus a 4-hour fade, 17 hours in all; 13.5 gives 8.5/17 = 0.5.
-    m_daylightValue = Mathf.Clamp(mins - m_daylightHours.x, 0f, duration) / duration;
+    m_daylightValue = Mathf.Clamp(hourOfDay - m_daylightHours.x, 0f, duration) / duration;
 
     float lightValue = 0f;
     GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Night;
     // Sunset fades from 18:00 to 22:00, sunrise from 5:00 to 9:00; at 20:00 light is 1 - 2/4 =
     // 0.5.
-    if (mins > m_daylightHours.x && mins < m_daylightHours.y + m_daylightFadeDuration) {
-      if (mins > m_daylightHours.y) {
-        lightValue = 1f - ((mins-m_daylightHours.y) / m_daylightFadeDuration);
+    if (hourOfDay > m_daylightHours.x && hourOfDay < m_daylightHours.y + m_daylightFadeDuration) {
+      if (hourOfDay > m_daylightHours.y) {
+        lightValue = 1f - ((hourOfDay-m_daylightHours.y) / m_daylightFadeDuration);
         GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Sunset;
       }
-      else if (mins < m_daylightHours.x+m_daylightFadeDuration) {
-        lightValue = (mins-m_daylightHours.x) / m_daylightFadeDuration;
+      else if (hourOfDay < m_daylightHours.x+m_daylightFadeDuration) {
+        lightValue = (hourOfDay-m_daylightHours.x) / m_daylightFadeDuration;
         GameSettings.Instance.m_timeOfDay = Lighting.e_TimeOfDay.Sunrise;
       }
       else {
@@ -423,8 +422,7 @@ public class GUIPatrol : MonoBehaviour {
     }
     m_currentLightValue = lightValue;
     // Night never goes fully dark: light 0.5 gives intensity Lerp(0.4, 1, 0.5) = 0.7.
-    float clampedLightValue = Mathf.Lerp(m_lightRange.x, m_lightRange.y, lightValue);
-    m_sunLight.intensity = clampedLightValue;
+    m_sunLight.intensity = Mathf.Lerp(m_lightRange.x, m_lightRange.y, lightValue);
   }
 
   #region patrol end/convoy spotted
@@ -452,8 +450,8 @@ public class GUIPatrol : MonoBehaviour {
     yield return StartCoroutine(ScoreCard.Instance.ShowScoreSheet("Patrol Ended. Final Score:", "Day"));
 
     yield return StartCoroutine(GameStats.Instance.DisplayStats());
-    // Only difficulties below 4 are checked against the online leaderboard.
-    if ((int)GameSettings.Difficulty < 4) {
+    // Custom-difficulty patrols are not checked against the online leaderboard.
+    if (GameSettings.Difficulty < GameSettings.e_Difficulty.Custom) {
       int score = ScoreCard.GetTotalScore();
       if (score > 0) {
         yield return StartCoroutine(Highscores.Instance.GetMinLeaderboardScore(GameSettings.Difficulty, GameSettings.Instance.m_gameType, GameSettings.GetGameIndex()));
@@ -583,7 +581,7 @@ public class GUIPatrol : MonoBehaviour {
       m_zoomRate += 1.5f;
       m_mapCamera.GetComponent<Camera>().orthographicSize += -m_zoomRate*Time.deltaTime;
 
-      // lerp the zomRange, clamp to make sure it doesn't go over 1
+      // where the camera size lies in m_zoomRange: 1 at its far end, 0 at its near end
       float zoomValue = (m_mapCamera.GetComponent<Camera>().orthographicSize - m_zoomRange.x) / (m_zoomRange.y - m_zoomRange.x);
       // Volume fades with the zoom but never rises above the player's volume setting.
       AudioListener.volume = Mathf.Clamp(zoomValue, 0f, GameSettings.Instance.m_volume);
@@ -637,7 +635,7 @@ public class GUIPatrol : MonoBehaviour {
 
     // A full tank is 113 t; 56.5 t reads 50% and is drawn pure yellow, with red below and green
     // above.
-    float fuelLevel = Patrol.Instance.m_fuel/113f;
+    float fuelLevel = Patrol.Instance.m_fuel/Patrol.m_maxFuel;
     string fuelPercent = "(" + ((int)(fuelLevel*100)).ToString() + "%)";
     m_fuelPercentMesh.text = fuelPercent;
     m_fuelPercentShadowMesh.text = fuelPercent;

@@ -170,7 +170,7 @@ public class InputHandler : MonoBehaviour {
         
         //PATROL ENCOUNTER FUNCTIONS
         //Throttle Up and Down
-        m_buttons.Add(new ButtonInput("Throttle",inEncounter, (Action)null, delegate {
+        m_buttons.Add(new ButtonInput("Throttle",inEncounter, null, delegate {
             if(Input.GetAxis("Throttle") > 0) {
                 SubMovement.ThrottleOffset(1);
             }
@@ -188,7 +188,7 @@ public class InputHandler : MonoBehaviour {
         })); 
 
         //Fire Torpedo
-        m_buttons.Add(new ButtonInput("Fire Torpedo", inEncounter, (Action)null, delegate {
+        m_buttons.Add(new ButtonInput("Fire Torpedo", inEncounter, null, delegate {
             SubWeapons.FireTorpedo();
         }, delegate {
             SubWeapons.FireTorpedoSpread();
@@ -215,7 +215,7 @@ public class InputHandler : MonoBehaviour {
             PatrolCameraMove.Instance.CenterOnSub();
         }));
         //Dive and Ascend
-        m_buttons.Add(new ButtonInput("Depth", inEncounter, (Action)null, delegate {
+        m_buttons.Add(new ButtonInput("Depth", inEncounter, null, delegate {
             if(Input.GetAxis("Depth") > 0) {
                 SubMovement.Ascend();
             }
@@ -241,7 +241,7 @@ public class InputHandler : MonoBehaviour {
             }
         }));
         //Camera Pan
-        m_buttons.Add(new ButtonInput("Pan View Left/Right", inExternal, (Action)null) {
+        m_buttons.Add(new ButtonInput("Pan View Left/Right", inExternal, null) {
             m_holdAction = delegate {
                 if(Input.GetAxis("Pan View Left/Right") > 0) {
                     CameraMove.OffsetX(1);
@@ -251,7 +251,7 @@ public class InputHandler : MonoBehaviour {
                 }
             }
         });
-        m_buttons.Add(new ButtonInput("Pan View Up/Down", inExternal, (Action)null) {
+        m_buttons.Add(new ButtonInput("Pan View Up/Down", inExternal, null) {
             m_holdAction = delegate {
                 if(Input.GetAxis("Pan View Up/Down") > 0) {
                     CameraMove.OffsetZ(1);
@@ -261,7 +261,7 @@ public class InputHandler : MonoBehaviour {
                 }
             }
         });
-        m_buttons.Add(new ButtonInput("Pan View Left/Right", inInternal, (Action)null) {
+        m_buttons.Add(new ButtonInput("Pan View Left/Right", inInternal, null) {
             m_holdAction = delegate {
                 if(Input.GetAxis("Pan View Left/Right") > 0) {
                 CameraPan.PanState = CameraPan.e_Panning.Right;
@@ -306,7 +306,7 @@ public class InputHandler : MonoBehaviour {
     }
 
     public void Update() {
-        //Read Input If In Tutorial or almost there
+        //Read input in an encounter or the Tutorial
         if(GameState.State == GameState.e_GameState.ConvoyEncounter || GameState.State == GameState.e_GameState.Tutorial) {
             //Rudder Left-Right
             float rudder = Input.GetAxis("Rudder");

@@ -28,7 +28,7 @@ public class Patrol : MonoBehaviour {
   /// <summary>
   /// Tonnes burned per map unit (10 nautical miles): full tanks last 850 units.
   /// </summary>
-  public static float m_fuelPerUnit = 113f / 850f;
+  public static float m_fuelPerUnit = m_maxFuel / 850f;
   public static int m_maxTorpedoes = 14;
   public static int m_maxShells = 160;
   public static int m_maxDecoys = 6;

@@ -33,28 +33,28 @@ public class PurchaseButton : MonoBehaviour
 	{
 		m_active = state;
 		
-		Color activeTextColor = Color.green;
-		Color inactiveTextColor = Color.white;
+		Color titleColor = Color.green;
+		Color descriptionColor = Color.white;
 		
-		Color activeInfoColor = Color.yellow;
-		activeInfoColor.a = 0.0f;
+		Color unlockedTextColor = Color.yellow;
+		unlockedTextColor.a = 0.0f;
 		
-		Color activeBGColor = new Color(1,1,1,1);
+		Color bgColor = new Color(1,1,1,1);
 				
 		// Owned items dim the title, description and background and reveal the unlocked label,
 		// hidden otherwise.
 		if (!state)
 		{
-			activeTextColor.a = 0.25f;
-			inactiveTextColor.a = 0.25f;
-			activeBGColor.a = 0.5f;
-			activeInfoColor.a = 1.0f;
+			titleColor.a = 0.25f;
+			descriptionColor.a = 0.25f;
+			bgColor.a = 0.5f;
+			unlockedTextColor.a = 1.0f;
 		}
 		
-		SetTextColor("TitleText",activeTextColor);
-		SetTextColor("DescriptionText",inactiveTextColor);
-		SetTextColor("UnlockedText",activeInfoColor);
-		transform.FindChild("BG").GetComponent<tk2dSlicedSprite>().color = activeBGColor;
+		SetTextColor("TitleText",titleColor);
+		SetTextColor("DescriptionText",descriptionColor);
+		SetTextColor("UnlockedText",unlockedTextColor);
+		transform.FindChild("BG").GetComponent<tk2dSlicedSprite>().color = bgColor;
 	}
 	
 	private void SetTextColor(string objName, Color color)
