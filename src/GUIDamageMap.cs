@@ -112,15 +112,15 @@ public class GUIDamageMap : GUIItem
 		// doubling the spin and the pulse.
 		if(m_animating) yield break;
 		float gb = 0;
-		float offset = 2;
+		float gbRate = 2;
 		while(!(m_state == e_State.closed  ||  m_state == e_State.closing))
 		{
 			m_animating = true;
 			m_geoRoot.Rotate(Vector3.up,m_rotSpeed*Time.deltaTime);
 			// The green and blue channels rise and fall at 2 per second, about half a second each
 			// way, so the red material fades between red and white.
-			gb += offset * Time.deltaTime;
-			if(gb < 0 ||gb > 1) offset *= -1;
+			gb += gbRate * Time.deltaTime;
+			if(gb < 0 ||gb > 1) gbRate *= -1;
 			m_damageMaterial.color = new Color(m_damageMaterial.color.r, gb, gb);
 			yield return 0;
 		}

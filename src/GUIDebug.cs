@@ -66,7 +66,7 @@ public class GUIDebug : MonoBehaviour {
 		
 		// Averages over 6 frames; m_frameNumInv keeps the division out of Update.
 		m_frameNum = 6;
-		m_frameNumInv = 1.0f/(float)m_frameNum;
+		m_frameNumInv = 1.0f/m_frameNum;
 		m_frameTimes = new float[m_frameNum];
 		for( int i=0; i<m_frameNum; ++i )
 			m_frameTimes[i] = 0;

@@ -168,7 +168,7 @@ public class GUIInfoBox : GUIItem
 	}
 	public IEnumerator Display(string text, float textSize, string layerName)
 	{
-		// The layer is applied before the box opens, so it also covers children created by Show.
+		// The layer is applied before the box opens, so it also covers the parts Show turns on.
 		if(layerName != null) SetLayer(layerName);
 		yield return StartCoroutine(Display(text, m_defaultSize, 0, textSize, true, null));
 	}

@@ -157,8 +157,8 @@ public class GUIItem : MonoBehaviour
 
 			// Typed text is drawn in "^cFFFF" and the rest in "^cFFF0"; the untyped part still
 			// takes up its layout space, so the lines don't move while typing.
-			string color = "^cFFF0";
-			string color2 = "^cFFFF";
+			string untypedColor = "^cFFF0";
+			string typedColor = "^cFFFF";
 			foreach(int i in m_colorIndexes)
 			{
 				// If the typing cursor lands inside a 6-character colour code, it jumps past the
@@ -172,14 +172,14 @@ public class GUIItem : MonoBehaviour
 			string leftSide = m_textString.Substring(0,numChars);
 			string rightSide = m_textString.Substring(numChars);
 			
-			// Remove any "^\d\d\d\d" format (color)
+			// Remove any "^cRGBA" colour code (6 characters) from the untyped part
 			while(rightSide.IndexOf("^") > 0)
 			{
 				int index = rightSide.IndexOf("^");
 				rightSide = rightSide.Substring(0,index) + rightSide.Substring(index + 6);
 			}
 
-			SetText(color2 + leftSide + color + rightSide);
+			SetText(typedColor + leftSide + untypedColor + rightSide);
 
 		}
 	}
@@ -195,7 +195,7 @@ public class GUIItem : MonoBehaviour
 	}
 	internal void SetTexture(string textureName)
 	{
-		Texture2D tex = (Texture2D)Resources.Load(textureName, typeof(Texture2D)) as Texture2D;
+		Texture2D tex = (Texture2D)Resources.Load(textureName, typeof(Texture2D));
 		m_imageTexture.localScale = new Vector3(tex.width, tex.height, 1);
 		m_imageTextureMaterial.mainTexture = tex;
 		m_imageTexture.gameObject.SetActive(true);
@@ -203,9 +203,9 @@ public class GUIItem : MonoBehaviour
 		SetVSize();
 	}
 	
-	internal void SetSprite(string textureName)
+	internal void SetSprite(string spriteName)
 	{
-		m_imageSprite.SetSprite(textureName);
+		m_imageSprite.SetSprite(spriteName);
 		Bounds bounds = m_imageSprite.CurrentSprite.GetBounds();
 		m_imageSprite.dimensions = new Vector2(bounds.extents.x * 2, bounds.extents.y * 2);
 		m_imageSprite.gameObject.SetActive(true);
@@ -316,13 +316,13 @@ public class GUIItem : MonoBehaviour
 
 	public void SetLayer(string layerName)
 	{
-		LayerMask lmask = LayerMask.NameToLayer(layerName);
-		gameObject.layer = lmask;
+		int layer = LayerMask.NameToLayer(layerName);
+		gameObject.layer = layer;
 
 		Transform[] objList = gameObject.GetComponentsInChildren<Transform>(true);
 		foreach(Transform t in objList)
 		{
-			t.gameObject.layer = lmask;
+			t.gameObject.layer = layer;
 		}
 	}
 }

@@ -45,11 +45,11 @@ public class GUIShipInfo : MonoBehaviour
     {
 		// Throws if the card has no "Info/<fieldname>" child, so field names must match the child
 		// object names.
-		var obj = m_shipInfoCard.transform.FindChild("Info/"+fieldname).GetComponent<tk2dTextMesh>();
+		var textMesh = m_shipInfoCard.transform.FindChild("Info/"+fieldname).GetComponent<tk2dTextMesh>();
 
         // Dictionary.Add throws on a duplicate field name, so each field may be registered only
         // once.
-        m_shipInfoTexts.Add(fieldname, new ShipInfoText(fieldname, obj, displayGroup));
+        m_shipInfoTexts.Add(fieldname, new ShipInfoText(fieldname, textMesh, displayGroup));
     }
 
     private void Start()
@@ -313,7 +313,7 @@ public class GUIShipInfo : MonoBehaviour
 		}
 	}
 
-    // Class that overlays text over the existing text represented by a TextMesh
+    // One "Name: value" line of the ship card, written into its own TextMesh
     public class ShipInfoText
     {
         private string name;

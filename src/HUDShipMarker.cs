@@ -82,7 +82,7 @@ public class HUDShipMarker : MonoBehaviour
             return;
 
         Camera cam = CameraSelect.m_currentCamera.GetComponent<Camera>();
-        Vector3 newPos = GUI2D.Instance.m_GUIcamNoZoom.GetComponent<Camera>().ScreenToWorldPoint(cam.WorldToScreenPoint(m_followPoint.transform.position));
+        Vector3 newPos = GUI2D.Instance.m_GUIcamNoZoom.GetComponent<Camera>().ScreenToWorldPoint(cam.WorldToScreenPoint(m_followPoint.position));
         transform.position = newPos;
     }
 
@@ -118,14 +118,13 @@ public class HUDShipMarker : MonoBehaviour
                 TimeSpan t = TimeSpan.FromSeconds(impactT);
                 // Shown as minutes:seconds:hundredths. Example: 75.25 s shows 01:15:25; whole
                 // hours are dropped.
-                string impactS = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds / 10);
-                txt += impactS;
+                txt += string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds / 10);
             }
         }
 
         m_textMesh.text = txt;
 
-        //One time call off all the hud markers
+        //Show only the marker piece for m_markerIndex
         for (int i = 1; i <= 3; i++)
         {
             m_markerPieces[i - 1].SetActive((i == m_markerIndex));
