@@ -60,9 +60,9 @@ public class CameraSelect : MonoBehaviour {
 	
 	public static bool GetPeriscopeEnabled()
 	{
-		// The sub must be within half a unit of the second depth target or shallower, and the
+		// The sub must be within half a unit of the periscope depth target or shallower, and the
 		// periscope damage below state D.
-		return (SubMovement.Instance.positiony >= SubMovement.m_depthTargets[1] - 0.5f
+		return (SubMovement.Instance.positiony >= SubMovement.m_depthTargets[(int)SubMovement.Depths.Scope] - 0.5f
 		     && SubDamage.Instance.GetDamageState(SubDamage.e_Location.periscope) < SubDamage.e_DamageState.D);
 	}
 	
@@ -131,7 +131,7 @@ public class CameraSelect : MonoBehaviour {
 	{
 		if(m_currentCameraType == CameraType.Chart)
 		{
-			// On the chart, zoom moves the camera in steps of 400 units per zoom step.
+			// On the chart, each zoom step changes the orthographic size by 400.
 			CameraMove.Instance.ZoomY(zoomAmount * 400);
             return;
 		}
@@ -152,8 +152,7 @@ public class CameraSelect : MonoBehaviour {
 		}
 
 		int levelCount = zoomFOVs.Length;
-		// new zoom level
-		int zo = Mathf.Clamp(m_zoomLevel + zoomAmount, 0, levelCount - 1);
+		int newZoomLevel = Mathf.Clamp(m_zoomLevel + zoomAmount, 0, levelCount - 1);
 		
 		if(m_currentCameraType == CameraType.Periscope)
 		{
@@ -167,7 +166,7 @@ public class CameraSelect : MonoBehaviour {
 		{
 			// At the widest bridge zoom the near plane stays close; on higher zoom levels it is
 			// moved out to 4.
-			if(zo == 0)
+			if(newZoomLevel == 0)
 			{
 				m_currentCamera.GetComponent<Camera>().nearClipPlane = 0.5f;
 			}
@@ -184,12 +183,12 @@ public class CameraSelect : MonoBehaviour {
 		// update text
 		if(GUI2D.Instance.m_ZoomText)
 		{
-			GUI2D.Instance.m_ZoomText.text = (zo + 1).ToString() + "X";
+			GUI2D.Instance.m_ZoomText.text = (newZoomLevel + 1).ToString() + "X";
 			GUI2D.Instance.m_ZoomText.Commit();
 		}
 		
-		m_currentCamera.GetComponent<Camera>().fieldOfView = zoomFOVs[zo];
-		m_zoomLevel = zo;
+		m_currentCamera.GetComponent<Camera>().fieldOfView = zoomFOVs[newZoomLevel];
+		m_zoomLevel = newZoomLevel;
 	}
 
 	public static void SelectCamera(CameraType camType)

@@ -60,7 +60,7 @@ public class CameraShake : MonoBehaviour {
 		CameraShake shake = camera.AddComponent<CameraShake>();
 		shake.m_intensity = intensity;
 		
-		GameObject chartCamera = CameraSelect.m_cameras[0];
+		GameObject chartCamera = CameraSelect.m_cameras[(int)CameraSelect.CameraType.Chart];
 		// The chart camera is put back to looking straight down at 90 degrees instead of drifting.
 		if(camera.name == chartCamera.name) {
 			shake.m_fixedRotation = new Vector3(90,0,0);

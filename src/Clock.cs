@@ -7,14 +7,14 @@ public class Clock : MonoBehaviour {
 	private Transform m_hoursHand;
 	private Transform m_minutesHand;
 	private Transform m_secondsHand;
-	private tk2dTextMesh m_time;
+	private tk2dTextMesh m_timeText;
 	
 	// Use this for initialization
 	void Start () {
 		m_minutesHand = transform.FindChild("Minutes");
 		m_secondsHand = transform.FindChild("Seconds");
 		
-		m_time = transform.FindChild("Time").GetComponent<tk2dTextMesh>();
+		m_timeText = transform.FindChild("Time").GetComponent<tk2dTextMesh>();
 	}
 	
 	// Update is called once per frame
@@ -34,19 +34,19 @@ public class Clock : MonoBehaviour {
 
 		Vector3 rotation = new Vector3(0f, 180f, 0f);
 		// 6 degrees per unit, so 60 seconds or minutes make one full turn.
-		rotation.z = vTime.z * ((360f/4f)/15f);
+		rotation.z = vTime.z * (360f/60f);
 		m_secondsHand.localEulerAngles = rotation;
-		rotation.z = vTime.y * ((360f/4f)/15f);
+		rotation.z = vTime.y * (360f/60f);
 		m_minutesHand.localEulerAngles = rotation;
 		
-		m_time.text = TimeToString(vTime);
+		m_timeText.text = TimeToString(vTime);
 	}
 
 	
 	private static Vector3 secondsToTimeSegments(float time)
 	{
 		// For example 3725 s gives 1 hour, 2 minutes, 5 seconds.
-		float seconds = Mathf.Repeat(time, 4*15f);
+		float seconds = Mathf.Repeat(time, 60f);
 		int minutes = (int)Mathf.Repeat(time / 60f, 60f);
 		int hours = (int)(time / 3600f);
 		

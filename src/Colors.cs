@@ -19,8 +19,8 @@ public class Colors {
 		
 		// Each channel becomes one hex digit from 0 to F, so 1.0 gives F and 0.5 gives 7; a value
 		// outside 0..1 falls outside the table.
-		int flo = (int)(15f * flt);
+		int digit = (int)(15f * flt);
 		
-		return hexChars[flo].ToString();
+		return hexChars[digit].ToString();
 	}
 }

@@ -10,7 +10,7 @@ public class PitchAndRoll : MonoBehaviour
 	/// Phases wrap at one full turn in radians so they stay small and keep float precision over
 	/// long play.
 	/// </summary>
-	private const float	Pi2 = 6.28318548f;
+	private const float	Pi2 = 2f * Mathf.PI;
 
 	public 					Transform 	m_rollBone;
 

@@ -76,7 +76,7 @@ public class PrefabManager : MonoBehaviour
 		// Only logs; an out-of-range index still throws on the array access below.
 		if (prefabIndex < 0 || prefabIndex >= prefabCount)
 		{
-			Debug.Log("PrefabManager: Error, tried to add invalid prefab index "+prefabIndex+".\n");
+			Debug.Log("PrefabManager: Error, tried to get invalid prefab index "+prefabIndex+".\n");
 		}
 		
 		return Instance.m_prefabs[prefabIndex].gameObject;

@@ -84,8 +84,8 @@ public class ScaleParticles : MonoBehaviour
 		
 		m_updateTimer = 1.0f;
 		
-		if((m_destroyAtMinDepth && Mathf.Round(transform.position.y) <= (float)m_minDepth)
-		|| (m_destroyAtMaxDepth && Mathf.Round(transform.position.y) >= (float)m_maxDepth))
+		if((m_destroyAtMinDepth && Mathf.Round(transform.position.y) <= m_minDepth)
+		|| (m_destroyAtMaxDepth && Mathf.Round(transform.position.y) >= m_maxDepth))
 		{
 			DestroyWhenFinished();
 			return;
